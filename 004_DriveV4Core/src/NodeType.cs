@@ -1,0 +1,28 @@
+namespace DriveV4.Core
+{
+    /// <summary>
+    /// ノードの種別
+    /// </summary>
+    public enum NodeType
+    {
+        /// <summary>
+        /// フォルダ
+        /// </summary>
+        Folder = 0,
+
+        /// <summary>
+        /// ファイル
+        /// </summary>
+        File = 1,
+
+        /// <summary>
+        /// ショートカット
+        /// </summary>
+        Shortcut = 2,
+
+        /// <summary>
+        /// ベースフォルダ
+        /// </summary>
+        Base = 3,
+    }
+}
