@@ -460,11 +460,11 @@ public class ApiClient : IApiClient
 		var httpContent = new StringContent(JsonSerializer.Serialize(new TwoFactorParameter
 		{
 			TotpToken = totpToken,
-			TotpCode = twoFactorType == TwoFactorType.MicrosoftAuthenticator ? code : null,
+			TotpCode = twoFactorType == TwoFactorType.TotpCode ? code : null,
 			RecoveryCode = twoFactorType == TwoFactorType.RecoveryCode ? code : null,
 		}), Encoding.UTF8, ContentType);
 
-		var requestUri = twoFactorType == TwoFactorType.MicrosoftAuthenticator
+		var requestUri = twoFactorType == TwoFactorType.TotpCode
 			? "drive/auth/two-factor-challenge/code"
 			: "drive/auth/two-factor-challenge/recovery";
 

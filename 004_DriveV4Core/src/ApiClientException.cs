@@ -26,11 +26,11 @@ public class CommitPassedThroughException : Exception
 }
 
 /// <summary>
-/// Its DeviceStatus is never assigned here, so it is always the default LoginStatus.
+/// DeviceStatus is the device state the server's 403 named.
 /// </summary>
-public class DeviceRestrictedException : Exception
+public class DeviceRestrictedException(LoginStatus deviceStatus) : Exception
 {
-	public LoginStatus DeviceStatus { get; }
+	public LoginStatus DeviceStatus { get; } = deviceStatus;
 }
 
 public class UploadRetryScheduledException : Exception

@@ -7,16 +7,13 @@ namespace DriveV4.Core;
 /// </summary>
 /// <typeparam name="TKey">The dictionary key type.</typeparam>
 /// <typeparam name="TValue">The dictionary value type.</typeparam>
-public sealed class DebouncedDictionaryProcessor<TKey, TValue>(
-    TimeSpan debounce,
-    Func<Dictionary<TKey, TValue>, CancellationToken, Task> handler,
-    Action<Exception>? onError = null) : IAsyncDisposable
+public sealed class DebouncedDictionaryProcessor<TKey, TValue> : IAsyncDisposable
 {
     #region Fields
 
-    private readonly TimeSpan _debounce = debounce;
-    private readonly Func<Dictionary<TKey, TValue>, CancellationToken, Task> _handler = handler;
-    private readonly Action<Exception>? _onError = onError;
+    private readonly TimeSpan _debounce;
+    private readonly Func<Dictionary<TKey, TValue>, CancellationToken, Task> _handler;
+    private readonly Action<Exception>? _onError;
     private readonly Lock _gate = new();
     private Dictionary<TKey, TValue> _current = [];
     /// <summary>
@@ -32,9 +29,20 @@ public sealed class DebouncedDictionaryProcessor<TKey, TValue>(
     /// <summary>
     /// The loop starts during construction and runs until DisposeAsync.
     /// </summary>
-    private readonly Task _loopTask = Task.Run(() => ProcessLoopAsync());
+    private readonly Task _loopTask;
 
     #endregion
+
+    public DebouncedDictionaryProcessor(
+        TimeSpan debounce,
+        Func<Dictionary<TKey, TValue>, CancellationToken, Task> handler,
+        Action<Exception>? onError = null)
+    {
+        _debounce = debounce;
+        _handler = handler;
+        _onError = onError;
+        _loopTask = Task.Run(() => ProcessLoopAsync());
+    }
 
     #region Public Methods
 

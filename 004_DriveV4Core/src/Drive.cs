@@ -6,7 +6,6 @@ using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Text.RegularExpressions;
 using System.Threading;
-using DriveV4.Interfaces;
 using callback.OBSARIOConnect;
 using MessagePipe;
 

@@ -414,7 +414,7 @@ public class FileContentsProvider : IFileContentsProvider
 
     public long GetCacheSize()
     {
-      return new DirectoryInfo(this.BasePath).EnumerateFiles("*", SearchOption.AllDirectories).Sum<FileInfo>((Func<FileInfo, long>) (x => x.Length));
+      return new DirectoryInfo(this.BasePath).EnumerateFiles("*", SearchOption.AllDirectories).Sum<System.IO.FileInfo>((Func<System.IO.FileInfo, long>) (x => x.Length));
     }
 
     public async Task TrimAsync(

@@ -15,7 +15,6 @@ using MemoryPack;
 using MessagePipe;
 using ObservableCollections;
 using R3;
-using SecureSambaDrive.Client;
 
 namespace DriveV4.Core;
 
@@ -2379,9 +2378,9 @@ public class FileSystem : BindableBase, IFileSystem, IAsyncDisposable
         // An upstream request blocks first. Running downstream or full sync is reported only when
         // nothing is queued to send.
         var blocker = _nodeSynchronizer.UpstreamRequests.Count > 0
-            ? ResyncBlocker.UpstreamRequest
+            ? ResyncBlocker.Uploading
             : _nodeSynchronizer.IsDownstreamRunning.Value || _nodeSynchronizer.IsSyncAllNodesRunning.Value
-                ? ResyncBlocker.NodeSynchronization
+                ? ResyncBlocker.Syncing
                 : ResyncBlocker.None;
 
         var unsent = _nodes
@@ -2840,7 +2839,7 @@ public class FileSystem : BindableBase, IFileSystem, IAsyncDisposable
             }
             _notifyUpdateMessagePublisher.Publish(new NotifyUpdateMessage(conflictNode.FullPath, conflictNode.NodeType == NodeType.File ? NotifyUpdateMessageType.Modify : NotifyUpdateMessageType.MetadataModify));
         }
-        _fileSystemEventPublisher.Publish(new FileSystemEvent(targetNode.NodeType == NodeType.File ? FileSystemEventType.ModifyFileConflicted : FileSystemEventType.ModifyConflicted, [targetNode.Name ?? string.Empty]));
+        _fileSystemEventPublisher.Publish(new FileSystemEvent(targetNode.NodeType == NodeType.File ? FileSystemEventType.ModifyFileConflicted : FileSystemEventType.ModifyDirectoryConflicted, [targetNode.Name ?? string.Empty]));
     }
 
     private void OnDeletedCallback(Node targetNode)
@@ -2860,7 +2859,7 @@ public class FileSystem : BindableBase, IFileSystem, IAsyncDisposable
             _nodes[conflictNode.FullPath] = conflictNode with { NodeStatus = NodeStatus.Normal, NodeSyncStatus = NodeSyncStatus.Normal };
             _notifyUpdateMessagePublisher.Publish(new NotifyUpdateMessage(conflictNode.FullPath, NotifyUpdateMessageType.Create));
         }
-        _fileSystemEventPublisher.Publish(new FileSystemEvent(targetNode.NodeType == NodeType.Folder ? FileSystemEventType.DeleteConflicted : FileSystemEventType.DeleteFileConflicted, [targetNode.Name ?? string.Empty]));
+        _fileSystemEventPublisher.Publish(new FileSystemEvent(targetNode.NodeType == NodeType.Folder ? FileSystemEventType.DeleteDirectoryConflicted : FileSystemEventType.DeleteFileConflicted, [targetNode.Name ?? string.Empty]));
     }
 
     private void OnMovedCallback(Node targetNode)
@@ -2892,7 +2891,7 @@ public class FileSystem : BindableBase, IFileSystem, IAsyncDisposable
         _nodes.Remove(targetNode.FullPath);
         if (conflictNode is not null)
         {
-            _fileSystemEventPublisher.Publish(new FileSystemEvent(conflictNode.NodeType == NodeType.Folder ? FileSystemEventType.MoveConflicted : FileSystemEventType.MoveFileConflicted, [targetNode.Name ?? string.Empty]));
+            _fileSystemEventPublisher.Publish(new FileSystemEvent(conflictNode.NodeType == NodeType.Folder ? FileSystemEventType.MoveDirectoryConflicted : FileSystemEventType.MoveFileConflicted, [targetNode.Name ?? string.Empty]));
             _nodes[conflictNode.FullPath] = conflictNode with { NodeStatus = NodeStatus.Normal, NodeSyncStatus = NodeSyncStatus.Normal };
             _notifyUpdateMessagePublisher.Publish(new NotifyUpdateMessage(conflictNode.FullPath, NotifyUpdateMessageType.MetadataModify));
             return;

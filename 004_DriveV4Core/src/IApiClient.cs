@@ -26,11 +26,11 @@ public interface IApiClient
 
     Task<int> GetNodeCountAsync(CancellationToken cancellationToken = default);
     /// <summary>
-    /// HasValue separates an empty result from no result. depth null means the server default
-    /// depth.
+    /// ExceedsLimit says the server cut the listing at its limit, so the caller lists each folder
+    /// on its own. depth null means the server default depth.
     /// </summary>
-    Task<(Node[] Nodes, bool HasValue)> GetNodesAsync(int? depth = null, CancellationToken cancellationToken = default);
-    Task<(Node[] Nodes, bool HasValue)> GetNodesByIdAsync(Guid id, int? depth = null, CancellationToken cancellationToken = default);
+    Task<(Node[] Nodes, bool ExceedsLimit)> GetNodesAsync(int? depth = null, CancellationToken cancellationToken = default);
+    Task<(Node[] Nodes, bool ExceedsLimit)> GetNodesByIdAsync(Guid id, int? depth = null, CancellationToken cancellationToken = default);
     /// <summary>
     /// Returns the ids of nodes changed on the server since the given time, for delta sync.
     /// </summary>

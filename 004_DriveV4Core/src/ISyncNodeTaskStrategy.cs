@@ -19,8 +19,8 @@ public interface ISyncNodeTaskStrategy
 
     Task<Guid[]> GetUpdatedFoldersTask(DateTime lastSyncTime, IApiClient apiClient, CancellationToken cancellationToken);
 
-    Task<(Node[] Nodes, bool HasValue)> GetNodesTask(int? depth, IApiClient apiClient, CancellationToken cancellationToken);
+    Task<(Node[] Nodes, bool ExceedsLimit)> GetNodesTask(int? depth, IApiClient apiClient, CancellationToken cancellationToken);
 
-    Task<(Node[] Nodes, bool HasValue)> GetNodesTask(Guid id, int? depth, IApiClient apiClient, CancellationToken cancellationToken);
+    Task<(Node[] Nodes, bool ExceedsLimit)> GetNodesTask(Guid id, int? depth, IApiClient apiClient, CancellationToken cancellationToken);
 
 }

@@ -2,6 +2,7 @@ namespace DriveV4.Core;
 
 using Microsoft.Extensions.Logging;
 using System.Collections.Concurrent;
+using System.Runtime.CompilerServices;
 using ZLogger;
 
 /// <summary>
@@ -16,7 +17,7 @@ public interface ILogContextFactory
     /// </summary>
     /// <param name="operationName">Name of the operation initiating the log context.</param>
     /// <returns>A new <see cref="LogContext"/> instance.</returns>
-    LogContext Create(string operationName);
+    LogContext Create([CallerMemberName] string operationName = "");
 
     #endregion
 }
@@ -39,7 +40,7 @@ public class LogContextFactory(ILoggerFactory loggerFactory) : ILogContextFactor
     #region ILogContextFactory members
 
     /// <inheritdoc/>
-    public LogContext Create(string operationName) => new(_logger, operationName);
+    public LogContext Create([CallerMemberName] string operationName = "") => new(_logger, operationName);
 
     #endregion
 }

@@ -60,6 +60,42 @@ public class ApiErrorResponse
 }
 
 /// <summary>
+/// The "errors" object of an error body; Code is a device error code such as DEVICE_REJECTED.
+/// </summary>
+public class ApiError
+{
+    [JsonPropertyName("code")]
+    public string? Code { get; set; }
+}
+
+/// <summary>
+/// Body of the drive/auth/login call.
+/// </summary>
+public class LoginParameter
+{
+    [JsonPropertyName("domain")]
+    public string? Domain { get; set; }
+
+    [JsonPropertyName("loginId")]
+    public string? LoginId { get; set; }
+
+    [JsonPropertyName("password")]
+    public string? Password { get; set; }
+}
+
+/// <summary>
+/// Body of the drive/device-applications call.
+/// </summary>
+public class DeviceApplicationParameter
+{
+    [JsonPropertyName("deviceApplicationToken")]
+    public string? DeviceApplicationToken { get; set; }
+
+    [JsonPropertyName("message")]
+    public string? Message { get; set; }
+}
+
+/// <summary>
 /// Body of the drive/auth/refresh call sent by TokenRefreshHandler.
 /// </summary>
 public class RefreshParameter

@@ -5,30 +5,6 @@ using System.Text.Json.Serialization;
 namespace DriveV4.Core;
 
 /// <summary>
-/// ノードの種別
-/// </summary>
-public enum NodeType : byte
-{
-    /// <summary>フォルダ</summary>
-    Folder = 0,
-    /// <summary>ファイル</summary>
-    File = 1
-}
-
-/// <summary>
-/// ウイルススキャンステータス
-/// </summary>
-public enum VirusScanStatus : byte
-{
-    /// <summary>初期状態</summary>
-    None,
-    /// <summary>感染なし</summary>
-    Safe,
-    /// <summary>感染あり</summary>
-    Dangerous
-}
-
-/// <summary>
 /// ワークスペースドライブ上のファイルシステムツリーを構成する基本単位。
 /// </summary>
 [MemoryPackable(SerializeLayout.Explicit)]
@@ -195,6 +171,12 @@ public partial record Node
     public Node(String name, NodeType nodeType, String parentDirectory, Guid? parentNodeId) : this(Guid.CreateVersion7(), name, nodeType, parentDirectory, parentNodeId)
     {
 
+    }
+    /// <summary>
+    /// A node with no parent, as the root is.
+    /// </summary>
+    public Node(String name, NodeType nodeType) : this(name, nodeType, null!, null)
+    {
     }
     /// <summary>
     /// Timestamps, size, scan and sync state are left at their defaults here; callers fill them

@@ -20,6 +20,23 @@ public class PathDelimiterConverter : JsonConverter<string>
 }
 
 /// <summary>
+/// Reads and writes an enum as its lower-case name, so NodeType.Folder is "folder". A name the
+/// enum doesn't have reads as its Unknown member where it has one.
+/// </summary>
+public class LowerCaseEnumConverter<T> : JsonConverter<T> where T : struct, Enum
+{
+    public override T Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
+    {
+        return Enum.TryParse<T>(reader.GetString(), true, out var value) || Enum.TryParse("Unknown", out value) ? value : default;
+    }
+
+    public override void Write(Utf8JsonWriter writer, T value, JsonSerializerOptions options)
+    {
+        writer.WriteStringValue(value.ToString().ToLowerInvariant());
+    }
+}
+
+/// <summary>
 /// Wire shape of a node as the server sends it; converts to and from Node field by field, so a new
 /// Node property must be added in both the constructor and ToNode.
 /// </summary>

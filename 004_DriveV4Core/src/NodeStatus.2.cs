@@ -58,5 +58,11 @@ namespace DriveV4.Core
         /// サーバへ反応待ち（Upストリームで待つ）
         /// </summary>
         PendingMove = 7,
+
+        /// <summary>
+        /// 空のサイズに切り詰められた（続く書き込みを待つ）
+        /// </summary>
+        [NodeVisible]
+        Truncated = 8,
     }
 }

@@ -6,6 +6,11 @@ namespace DriveV4.Core
     public enum NodeType
     {
         /// <summary>
+        /// サーバーが知らない種別を返した
+        /// </summary>
+        Unknown = -1,
+
+        /// <summary>
         /// フォルダ
         /// </summary>
         Folder = 0,

@@ -50,7 +50,7 @@ public class ProxyService : IProxyService {
                 // Resolves which proxy the system would use for the API address, so the
                 // credentials are bound to that proxy URI.
                 var apiUri = proxy.GetProxy(new Uri(_apiSettings.BaseAddress));
-                if (ProxyConfig.ProxyAuth != AuthenticationSchemes.None) proxy.Credentials = GetProxyAuthCache(apiUri);
+                if (ProxyConfig.ProxyAuth != ProxyAuth.None) proxy.Credentials = GetProxyAuthCache(apiUri);
                 break;
 
             case ProxyMode.Manual:
@@ -58,7 +58,7 @@ public class ProxyService : IProxyService {
                 if (!Uri.TryCreate(ProxyConfig.Host, UriKind.RelativeOrAbsolute, out var hostUri)) return null;
                 // Default credentials stay on even when a stored user and password are also set.
                 proxy = new WebProxy(hostUri) { BypassProxyOnLocal = false, UseDefaultCredentials = true };
-                if (ProxyConfig.ProxyAuth != AuthenticationSchemes.None) proxy.Credentials = GetProxyAuthCache(hostUri);
+                if (ProxyConfig.ProxyAuth != ProxyAuth.None) proxy.Credentials = GetProxyAuthCache(hostUri);
                 break;
 
             default:

@@ -117,6 +117,7 @@ public class SyncNodeTaskStrategy : ISyncNodeTaskStrategy
                         }
 
                         // Also reached for empty files, which were never uploaded.
+                        upstreamRequest.Status = UpstreamStatus.Committed;
                         syncResult.TargetNode = await apiClient.CommitNodeAsync(syncResult.UploadId, cancellationToken);
 
                         upstreamRequest.Status = UpstreamStatus.Completed;
@@ -354,13 +355,13 @@ public class SyncNodeTaskStrategy : ISyncNodeTaskStrategy
         return await apiClient.GetUpdatedAsync(lastSyncTime, cancellationToken);
     }
 
-    public async Task<(Node[] Nodes, bool HasReachedApiLimit)> GetNodesTask(int? depth, IApiClient apiClient, CancellationToken cancellationToken)
+    public async Task<(Node[] Nodes, bool ExceedsLimit)> GetNodesTask(int? depth, IApiClient apiClient, CancellationToken cancellationToken)
     {
         return await apiClient.GetNodesAsync(depth, cancellationToken);
     }
 
 
-    public async Task<(Node[] Nodes, bool HasReachedApiLimit)> GetNodesTask(Guid id, int? depth, IApiClient apiClient, CancellationToken cancellationToken)
+    public async Task<(Node[] Nodes, bool ExceedsLimit)> GetNodesTask(Guid id, int? depth, IApiClient apiClient, CancellationToken cancellationToken)
     {
         return await apiClient.GetNodesByIdAsync(id, depth, cancellationToken);
     }

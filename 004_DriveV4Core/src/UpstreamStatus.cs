@@ -20,5 +20,6 @@ namespace DriveV4.Core
         PermissionDenied = 6,
         LimitOver = 7,
         PassedThrough = 8,
+        Committed = 9,
     }
 }
