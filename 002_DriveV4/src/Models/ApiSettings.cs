@@ -10,12 +10,13 @@ public class ApiSettings(string version) : IApiSettings
 {
     /// <summary>
     /// すべてのメソッドの先頭に付けるURIを取得する。
+    /// 環境変数 DRIVEV4_API_BASE_ADDRESS があればそのURIを使う（テスト・試用でこのマシンを指す）。
     /// </summary>
-    public string BaseAddress => "https://drive-api.example/api/v1/";
+    public string BaseAddress => Environment.GetEnvironmentVariable("DRIVEV4_API_BASE_ADDRESS") ?? "https://drive-api.example/api/v1/";
     /// <summary>
     /// アップデートの情報を取得するメソッドのURIを取得する。
     /// </summary>
-    public string VersionAddress => "https://drive-api.example/api/v1/installers";
+    public string VersionAddress => $"{BaseAddress}installers";
 
     /// <summary>
     /// HTTPの認証で利用するキー名を取得する。
