@@ -101,7 +101,10 @@ public sealed class TestApp : IDisposable
         }
     }
 
-    public void Dispose() => Services.Dispose();
+    /// <summary>
+    /// FileSystem and NodeSynchronizer are only IAsyncDisposable.
+    /// </summary>
+    public void Dispose() => Services.DisposeAsync().AsTask().GetAwaiter().GetResult();
 
     private static async Task<DriveServer> StartServerAsync()
     {
