@@ -3,11 +3,13 @@ using System.IO.Compression;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using DriveV4.Converters;
+using DriveV4.Extensions;
 using DriveV4.Core;
 using DriveV4.Models;
 using DriveV4.Services;
 using DriveV4.Views;
 using H.NotifyIcon;
+using MessagePipe;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Microsoft.UI.Windowing;
@@ -258,7 +260,7 @@ public partial class App : Application
     {
       // The update check runs only when the server is healthy. Only a declined forced update
       // (Unable) stops startup.
-      if ((await CheckUpdateAsync(applicationState, userConfigService)) == UpdateAnswer.Unable)
+      if ((await CheckUpdateAsync(applicationState, userConfigService)) == UpdateAnswer.ForceButCancel)
       {
         splashWindow.Close();
         splashWindow.Dispose();
@@ -344,7 +346,7 @@ public partial class App : Application
       if (result == UpdateCheckResult.NoUpdates)
       {
         logContext.Builder.LogMessage("NoUpdates");
-        return UpdateAnswer.NoUpdates;
+        return UpdateAnswer.None;
       }
 
       // The window is shown first so the dialog has a visible owner. The previous visibility is
@@ -360,7 +362,7 @@ public partial class App : Application
         {
           logContext.Builder.LogMessage("Update cancelled by user.");
           await dialogService.ShowDialogAsync(LocalizeHelper.GetLocalizedString("UI_AppUpdateForce"), $"バージョンが低いため起動できません。", LocalizeHelper.GetLocalizedString("UI_OK"));
-          return UpdateAnswer.Unable;
+          return UpdateAnswer.ForceButCancel;
         }
       }
       else
@@ -369,7 +371,7 @@ public partial class App : Application
         if (await dialogService.ShowDialogAsync(LocalizeHelper.GetLocalizedString("UI_AppUpdate"), LocalizeHelper.GetLocalizedString("Message_AppUpdate"), LocalizeHelper.GetLocalizedString("UI_OK"), LocalizeHelper.GetLocalizedString("UI_Cancel")) == false)
         {
           logContext.Builder.LogMessage("Update cancelled by user.");
-          return UpdateAnswer.Canceled;
+          return UpdateAnswer.Cancel;
         }
       }
 
@@ -432,7 +434,7 @@ public partial class App : Application
       }
     }
 
-    return UpdateAnswer.Other;
+    return UpdateAnswer.Error;
   }
 
   private async Task<Task?> UnmountForUpdateAsync(ApplicationState applicationState)
@@ -560,7 +562,7 @@ public partial class App : Application
 
       if (shouldResync)
       {
-        await resyncService.ResyncAsync(promptAfterCompletion: true);
+        await resyncService.ResyncAsync(alreadyPrompted: true);
       }
     }
     catch (Exception ex)
@@ -752,7 +754,7 @@ public partial class App : Application
   {
     var (titleKey, messageKey) = loginStatus switch
     {
-      LoginStatus.DeviceApplicationRequired => ("UI_DeviceApplication", "Message_DeviceApplicationRequired"),
+      LoginStatus.DeviceNotRegistered => ("UI_DeviceApplication", "Message_DeviceApplicationRequired"),
       LoginStatus.DevicePending => ("UI_DevicePending", "Message_DevicePending"),
       LoginStatus.DeviceRejected => ("UI_DeviceRejected", "Message_DeviceRejected"),
       LoginStatus.DeviceStopped => ("UI_DeviceStopped", "Message_DeviceStopped"),
@@ -773,7 +775,7 @@ public partial class App : Application
   private void ArchiveLogFiles(string logFolder)
   {
     var files = Directory.GetFiles(logFolder, "*.log")
-      .Select(file => new FileInfo(file))
+      .Select(file => new System.IO.FileInfo(file))
       .Where(file => file.LastWriteTime.Date < DateTime.UtcNow.ToLocalTime().Date.AddDays(-3))
       .OrderBy(file => file.LastWriteTime)
       .ToList();

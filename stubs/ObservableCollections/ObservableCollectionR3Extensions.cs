@@ -1,5 +1,5 @@
 // Stand-in for the ObservableCollections.R3 package (not served here): the Observe* extensions
-// that turn a collection's change events into R3 observables.
+// that turn a collection's change events into R3 observables, and ObserveCountChanged.
 using ObservableCollections.R3;
 using R3;
 
@@ -37,5 +37,17 @@ namespace ObservableCollections
 
         public static Observable<CollectionResetEvent<T>> ObserveReset<T>(this IObservableCollection<T> source) =>
             source.ObserveChanged().Where(e => e.Action == NotifyCollectionChangedAction.Reset).Select(_ => new CollectionResetEvent<T>());
+
+        /// <summary>
+        /// The count after each add, remove or reset; with notifyCurrentCount, the count at subscription first.
+        /// </summary>
+        public static Observable<int> ObserveCountChanged<T>(this IObservableCollection<T> source, bool notifyCurrentCount = false) =>
+            Observable.Defer(() =>
+            {
+                var changes = source.ObserveChanged()
+                    .Where(e => e.Action is NotifyCollectionChangedAction.Add or NotifyCollectionChangedAction.Remove or NotifyCollectionChangedAction.Reset)
+                    .Select(_ => source.Count);
+                return notifyCurrentCount ? changes.Prepend(source.Count) : changes;
+            });
     }
 }

@@ -3,6 +3,7 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using DriveV4.Core;
 using DriveV4.Services;
+using MessagePipe;
 using ObservableCollections;
 
 namespace DriveV4.Models;
@@ -32,6 +33,33 @@ public class ApplicationState : BindableBase
     /// Volatile because MountDriveAsync reads it after awaits, outside the lock.
     /// </summary>
     private volatile bool _isLoggingOut;
+
+    public ApplicationState(
+        IAuthService authService,
+        Drive drive,
+        DriveEnvironments driveEnvironments,
+        IFileSystem fileSystem,
+        INodeSynchronizer nodeSynchronizer,
+        TimeProvider timeProvider,
+        NotificationService notificationService,
+        ToastService toastService,
+        IUserConfigService userConfigService,
+        IAsyncSubscriber<ApiUnauthorizedEvent> apiUnauthorizedSubscriber)
+    {
+        _authService = authService;
+        _drive = drive;
+        _driveEnvironments = driveEnvironments;
+        _fileSystem = fileSystem;
+        _nodeSynchronizer = nodeSynchronizer;
+        _timeProvider = timeProvider;
+        _notificationService = notificationService;
+        _toastService = toastService;
+        _userConfigService = userConfigService;
+
+        // A 401 from the API forces a logout. The state lives as long as the app, so the
+        // subscription is never ended.
+        apiUnauthorizedSubscriber.Subscribe(OnApiUnauthorized);
+    }
 
     public Dictionary<string, string> Languages = new()
     {

@@ -27,7 +27,7 @@ public class NotificationService : IDisposable
         var toastBatcher = new ThrottledBatcher<NotificationMessage>(
             TimeSpan.FromSeconds(3),
             timeProvider,
-            onFlush: pending =>
+            handler: pending =>
             {
                 // NotifyTime is stamped when the batch is flushed, not when the event arrived. All
                 // messages in one batch get the same flush time, while DateTime still holds each
@@ -54,119 +54,119 @@ public class NotificationService : IDisposable
             if (e is null)
                 return;
             using var logContext = logContextFactory.Create("NotificationService:ReceiveFileSystemNotifyEvent");
-            var notifyMessage = new NotificationMessage { DateTime = timeProvider.GetUtcNow().LocalDateTime, EventType = e.EventType };
+            var notifyMessage = new NotificationMessage { DateTime = timeProvider.GetUtcNow().LocalDateTime, EventType = e.EventType, Message = string.Empty, AttributionText = string.Empty };
             switch (e.EventType)
             {
-                case FileSystemEventType.Test:
+                case FileSystemEventType.TestEvent:
                     notifyMessage.Message = "テスト通知";
                     notifyMessage.AttributionText = string.Join(",", e.Parameters);
                     break;
-                case FileSystemEventType.UpdateFileFaild:
+                case FileSystemEventType.ModifyFileConflicted:
                     notifyMessage.Message = "ファイルを更新できません";
                     // Each message uses Parameters[0] as the subject name when it is present, and
                     // uses an empty string when the array is empty, so a short array does not
                     // throw.
                     notifyMessage.AttributionText = $"{(e.Parameters.Length > 0 ? e.Parameters[0] : string.Empty)}は、すでに別のユーザーにより更新されているため更新できません。ファイルはマイドキュメントのSecureSambaDriveフォルダに待避しました。";
                     break;
-                case FileSystemEventType.UpdateDirectoryFaild:
+                case FileSystemEventType.ModifyDirectoryConflicted:
                     notifyMessage.Message = "フォルダを更新できません";
                     notifyMessage.AttributionText = $"{(e.Parameters.Length > 0 ? e.Parameters[0] : string.Empty)}は、すでに別のユーザーにより更新されているため更新できません。再同期をしてドライブの状態を最新にしてください。";
                     break;
-                case FileSystemEventType.DeleteFileFaild:
+                case FileSystemEventType.DeleteFileConflicted:
                     notifyMessage.Message = "ファイルを削除できません";
                     notifyMessage.AttributionText = $"{(e.Parameters.Length > 0 ? e.Parameters[0] : string.Empty)}は、すでに別のユーザーにより更新されているため削除できません。";
                     break;
-                case FileSystemEventType.DeleteDirectoryFaild:
+                case FileSystemEventType.DeleteDirectoryConflicted:
                     notifyMessage.Message = "フォルダを削除できません";
                     notifyMessage.AttributionText = $"{(e.Parameters.Length > 0 ? e.Parameters[0] : string.Empty)}は、すでに別のユーザーにより更新されているため削除できません。";
                     break;
-                case FileSystemEventType.MoveFileFaild:
+                case FileSystemEventType.MoveFileConflicted:
                     notifyMessage.Message = "ファイルを移動できません";
                     notifyMessage.AttributionText = $"{(e.Parameters.Length > 0 ? e.Parameters[0] : string.Empty)}は、すでに別のユーザーにより更新されているため移動できません。";
                     break;
-                case FileSystemEventType.MoveDirectoryFaild:
+                case FileSystemEventType.MoveDirectoryConflicted:
                     notifyMessage.Message = "フォルダを移動できません";
                     notifyMessage.AttributionText = $"{(e.Parameters.Length > 0 ? e.Parameters[0] : string.Empty)}は、すでに別のユーザーにより更新されているため移動できません。";
                     break;
-                case FileSystemEventType.NeedServerUpdateFileDataNotFound:
+                case FileSystemEventType.UnexpectedCacheDeleted:
                     notifyMessage.Message = "送信すべきファイル内容が存在しません";
                     notifyMessage.AttributionText = $"{(e.Parameters.Length > 0 ? e.Parameters[0] : string.Empty)} のファイル内容が存在しないためエラーになりました。";
                     break;
-                case FileSystemEventType.AccessDenied:
+                case FileSystemEventType.PermissionDenied:
                     notifyMessage.Message = "操作が拒否されました";
                     notifyMessage.AttributionText = $"{(e.Parameters.Length > 0 ? e.Parameters[0] : string.Empty)}は、権限がないため操作が拒否されました。";
                     break;
-                case FileSystemEventType.ReachLimitUsageFileDirectory:
+                case FileSystemEventType.LimitOver:
                     notifyMessage.Message = "ファイル/フォルダの制限を超えました。";
                     notifyMessage.AttributionText = $"{(e.Parameters.Length > 0 ? e.Parameters[0] : string.Empty)}は、ファイル/フォルダの制限を超えたため操作できません。";
                     break;
-                case FileSystemEventType.ReachLimitFolderHierarchy:
+                case FileSystemEventType.FolderDepthLimitOver:
                     notifyMessage.Message = "フォルダの階層上限を超えました。";
                     notifyMessage.AttributionText = $"{(e.Parameters.Length > 0 ? e.Parameters[0] : string.Empty)}は、フォルダの階層上限を超えるため操作できません。";
                     break;
-                case FileSystemEventType.UploadFaild:
+                case FileSystemEventType.SyncFailed:
                     notifyMessage.Message = "サーバーへの反映に失敗しました。";
                     notifyMessage.AttributionText = $"{(e.Parameters.Length > 0 ? e.Parameters[0] : string.Empty)}は、何度か再試行しましたがサーバーへ反映できませんでした。ドライブ上の内容はそのまま残っています。同期状況の「再送」から送り直してください。";
                     break;
-                case FileSystemEventType.MoveDirectoryConflict:
+                case FileSystemEventType.MoveConflictedWithRefresh:
                     notifyMessage.Message = "フォルダの移動が競合しました";
                     notifyMessage.AttributionText = $"{(e.Parameters.Length > 0 ? e.Parameters[0] : string.Empty)}は、他のユーザーにより更新されているため移動できません。再同期をしてドライブの状態を最新にしてください。";
                     break;
-                case FileSystemEventType.MoveOrRenameFileConflict:
+                case FileSystemEventType.MoveFileConflictedWithRefresh:
                     notifyMessage.Message = "ファイルの移動/リネームが競合しました";
                     notifyMessage.AttributionText = $"{(e.Parameters.Length > 0 ? e.Parameters[0] : string.Empty)}は、すでに存在しているため移動/リネームできません。";
                     break;
-                case FileSystemEventType.ProtectFileSuccess:
+                case FileSystemEventType.ProtectSucceeded:
                     notifyMessage.Message = "ファイルを保護しました。";
                     notifyMessage.AttributionText = $"{(e.Parameters.Length > 0 ? e.Parameters[0] : string.Empty)}は、保護されました。解除するまで他のユーザーは編集できなくなります。";
                     break;
-                case FileSystemEventType.ProtectFileFaild:
+                case FileSystemEventType.ProtectFailed:
                     notifyMessage.Message = "ファイルを保護できませんでした。";
                     notifyMessage.AttributionText = $"{(e.Parameters.Length > 0 ? e.Parameters[0] : string.Empty)}を保護できませんでした。";
                     break;
-                case FileSystemEventType.UnprotectFileSuccess:
+                case FileSystemEventType.UnprotectSucceeded:
                     notifyMessage.Message = "ファイルの保護を解除しました。";
                     notifyMessage.AttributionText = $"{(e.Parameters.Length > 0 ? e.Parameters[0] : string.Empty)}の保護を解除しました。";
                     break;
-                case FileSystemEventType.UnprotectFileFaild:
+                case FileSystemEventType.UnprotectFailed:
                     notifyMessage.Message = "ファイルの保護を解除できませんでした。";
                     notifyMessage.AttributionText = $"{(e.Parameters.Length > 0 ? e.Parameters[0] : string.Empty)}の保護を解除できませんでした。";
                     break;
-                case FileSystemEventType.CancellationReceived:
+                case FileSystemEventType.DeletionDenied:
                     notifyMessage.Message = "削除が拒否されました。";
                     // This text takes no parameter, so any Parameters sent with this event are
                     // ignored.
                     notifyMessage.AttributionText = "削除できないフォルダまたはファイルが含まれるため、操作はキャンセルされます。最新の情報に更新してください。";
                     break;
-                case FileSystemEventType.UploadFailed:
+                case FileSystemEventType.ModifyAborted:
                     notifyMessage.Message = "ファイルの更新に失敗しました。";
                     notifyMessage.AttributionText = $"{(e.Parameters.Length > 0 ? e.Parameters[0] : string.Empty)}は、サーバーへの更新ができませんでした。ファイルはマイドキュメントのSecureSambaDriveフォルダに待避しました。";
                     break;
-                case FileSystemEventType.LargeDirectoryWarning:
+                case FileSystemEventType.TooManyUpdatedNodes:
                     notifyMessage.Message = "差分取得を中止しました。";
                     notifyMessage.AttributionText = "サーバー側で更新されたノードが多すぎるため、差分の取得を中止しました。再同期をしてドライブの状態を最新にしてください。";
                     break;
-                case FileSystemEventType.AlertFile:
+                case FileSystemEventType.FileAlreadyProtected:
                     notifyMessage.Message = "ファイルはすでに保護されています。";
-                    // AlertFile uses two parameters: the file name and who protected it. Either
+                    // FileAlreadyProtected uses two parameters: the file name and who protected it. Either
                     // one falls back to an empty string when it is missing.
                     notifyMessage.AttributionText = $"{(e.Parameters.Length > 0 ? e.Parameters[0] : string.Empty)} は {(e.Parameters.Length > 1 ? e.Parameters[1] : string.Empty)} により保護されています。変更が受け付けられない場合がありますのでご注意ください。";
                     break;
-                case FileSystemEventType.ServerVersionDivergedOnFileUpdate:
+                case FileSystemEventType.ServerUpdatedWhileOpen:
                     notifyMessage.Message = "他のユーザーがファイルを更新しました。";
                     notifyMessage.AttributionText = $"{(e.Parameters.Length > 0 ? e.Parameters[0] : string.Empty)}は、開いている間に別のユーザーにより更新されました。編集内容を保存する場合は別名で保存し、ファイルを開き直してください。";
                     break;
-                case FileSystemEventType.ServerVersionDivergedOnFileRemove:
+                case FileSystemEventType.ServerDeletedWhileOpen:
                     notifyMessage.Message = "他のユーザーがファイルを削除または移動しました。";
                     notifyMessage.AttributionText = $"{(e.Parameters.Length > 0 ? e.Parameters[0] : string.Empty)}は、開いている間に別のユーザーにより削除または移動されました。編集内容を保存すると、元の場所に新しいファイルとして保存されます。";
                     break;
-                case FileSystemEventType.SuspensionStarted:
+                case FileSystemEventType.SyncSuspendedByDevice:
                     notifyMessage.Message = LocalizeHelper.GetLocalizedString("UI_SyncSuspended");
                     // Null is passed instead of an empty string when no parameter is given, so
                     // DeviceStatusMessage decides the text for that case.
                     notifyMessage.AttributionText = SyncSuspensionText.DeviceStatusMessage(e.Parameters.Length > 0 ? e.Parameters[0] : null);
                     break;
-                case FileSystemEventType.SuspensionEnded:
+                case FileSystemEventType.SyncResumed:
                     notifyMessage.Message = LocalizeHelper.GetLocalizedString("UI_SyncResumed");
                     notifyMessage.AttributionText = LocalizeHelper.GetLocalizedString("Message_SyncResumed");
                     break;
@@ -179,11 +179,11 @@ public class NotificationService : IDisposable
             // the log.
             logContext.Builder.LogMessage(notifyMessage.Message + ":" + notifyMessage.AttributionText);
 
-            // LargeDirectoryWarning / AlertFile / SuspensionStarted は状態ベースのイベントのため、
+            // TooManyUpdatedNodes / FileAlreadyProtected / SyncSuspendedByDevice は状態ベースのイベントのため、
             // 同じ内容の通知がすでに一覧にある場合はここでスキップする。
-            if ((notifyMessage.EventType == FileSystemEventType.LargeDirectoryWarning
-                || notifyMessage.EventType == FileSystemEventType.AlertFile
-                || notifyMessage.EventType == FileSystemEventType.SuspensionStarted)
+            if ((notifyMessage.EventType == FileSystemEventType.TooManyUpdatedNodes
+                || notifyMessage.EventType == FileSystemEventType.FileAlreadyProtected
+                || notifyMessage.EventType == FileSystemEventType.SyncSuspendedByDevice)
                 && NotificationMessages.Any(x => x.EventType == notifyMessage.EventType && x.AttributionText == notifyMessage.AttributionText && x.Message == notifyMessage.Message))
                 return;
 
@@ -209,7 +209,7 @@ public class NotificationService : IDisposable
             var title = "サーバーからすべてのノードを取得中";
             const string status = "処理中";
             // One progress object is shared by every event of a run and is created lazily. If a
-            // run starts without an End event before it, the counts left from the earlier run are
+            // run starts without a Complete event before it, the counts left from the earlier run are
             // kept.
             _syncAllNodesProgress ??= new SyncAllNodesProgress();
             switch (e.EventType)
@@ -220,37 +220,37 @@ public class NotificationService : IDisposable
                     await toastService.RemoveProgressToastAsync(tag, group);
                     toastService.ShowProgressToast(tag, group, "全件同期", title, status, _syncAllNodesProgress.TotalCount, _syncAllNodesProgress.CurrentCount);
                     break;
-                case SyncAllNodesEventType.AddTotalCount:
+                case SyncAllNodesEventType.TotalCountEvent:
                     // The total grows in steps as the server reports more nodes. The progress
                     // shown can therefore move backwards, for example 50/100 becomes 50/150 after
-                    // AddTotalCount(50).
+                    // TotalCountEvent(50).
                     _syncAllNodesProgress.TotalCount += e.Count;
                     toastService.UpdateProgressToast(tag, group, title, status, _syncAllNodesProgress.TotalCount, _syncAllNodesProgress.CurrentCount);
                     break;
-                case SyncAllNodesEventType.AddTotalCountAndCompleted:
+                case SyncAllNodesEventType.TotalCountFixEvent:
                     // This marks the total as final before the last increment is added.
                     _syncAllNodesProgress.TotalCountFixed = true;
                     _syncAllNodesProgress.TotalCount += e.Count;
                     toastService.UpdateProgressToast(tag, group, title, status, _syncAllNodesProgress.TotalCount, _syncAllNodesProgress.CurrentCount);
                     break;
-                case SyncAllNodesEventType.AddCurrentCount:
+                case SyncAllNodesEventType.CurrentCountEvent:
                     _syncAllNodesProgress.CurrentCount += e.Count;
                     // Once the fetched count reaches the total, the title switches to the storing
                     // phase. This check runs only on this event. With total 100 and current 90, an
-                    // AddCurrentCount(10) changes the title.
+                    // CurrentCountEvent(10) changes the title.
                     if (_syncAllNodesProgress.CurrentCount >= _syncAllNodesProgress.TotalCount)
                     {
                         title = "取得したノードを格納中";
                     }
                     toastService.UpdateProgressToast(tag, group, title, status, _syncAllNodesProgress.TotalCount, _syncAllNodesProgress.CurrentCount);
                     break;
-                case SyncAllNodesEventType.DataBaseCompleted:
+                case SyncAllNodesEventType.CurrentCountFull:
                     // Current is pinned to the total so the bar shows as full while the fetched
                     // nodes are stored, even if the increments never summed to the total.
                     _syncAllNodesProgress.CurrentCount = _syncAllNodesProgress.TotalCount;
                     toastService.UpdateProgressToast(tag, group, "取得したノードを格納中", status, _syncAllNodesProgress.TotalCount, _syncAllNodesProgress.CurrentCount);
                     break;
-                case SyncAllNodesEventType.End:
+                case SyncAllNodesEventType.Complete:
                     // Clearing the progress object lets the next Start begin again from zero
                     // counts.
                     await toastService.RemoveProgressToastAsync(tag, group);

@@ -141,7 +141,7 @@ public class ResyncService
         var message = blocker switch
         {
             ResyncBlocker.Uploading => LocalizeHelper.GetLocalizedString("Message_ResyncBlockedByUploads"),
-            ResyncBlocker.Scanning => LocalizeHelper.GetLocalizedString("Message_ResyncBlockedBySyncing"),
+            ResyncBlocker.Syncing => LocalizeHelper.GetLocalizedString("Message_ResyncBlockedBySyncing"),
             _ => null
         };
         if (message == null)

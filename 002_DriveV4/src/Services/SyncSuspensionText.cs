@@ -16,7 +16,7 @@ public static class SyncSuspensionText
     public static string Title(SyncSuspension suspension)
     {
         // Both branches return the same key, so the title is the same for every reason.
-        return suspension.Reason == SyncSuspendReason.DeviceFetchFailed ? LocalizeHelper.GetLocalizedString("UI_SyncSuspended") : LocalizeHelper.GetLocalizedString("UI_SyncSuspended");
+        return suspension.Reason == SyncSuspendReason.DeviceRestricted ? LocalizeHelper.GetLocalizedString("UI_SyncSuspended") : LocalizeHelper.GetLocalizedString("UI_SyncSuspended");
     }
 
     /// <summary>
@@ -26,9 +26,9 @@ public static class SyncSuspensionText
     /// <returns>同期が止まった理由と再開の仕方の説明</returns>
     public static string Message(SyncSuspension suspension)
     {
-        // The device status is used only when the reason is DeviceFetchFailed; for every other
+        // The device status is used only when the reason is DeviceRestricted; for every other
         // reason the null path gives the not-registered text.
-        return suspension.Reason == SyncSuspendReason.DeviceFetchFailed ? DeviceStatusMessage(suspension.DeviceStatus?.ToString()) : DeviceStatusMessage(null);
+        return suspension.Reason == SyncSuspendReason.DeviceRestricted ? DeviceStatusMessage(suspension.DeviceStatus?.ToString()) : DeviceStatusMessage(null);
     }
 
     /// <summary>

@@ -26,10 +26,10 @@ public class DashboardPageViewModel : IDisposable
 
     public DashboardPageViewModel(ApplicationState applicationState)
     {
-        // fireImmediately pushes the current login state at once; the false seed only covers the
+        // pushCurrentValueOnSubscribe pushes the current login state at once; the false seed only covers the
         // moment before that first value arrives.
         IsLoggedIn
-            = applicationState.ObservePropertyChanged(x => x.IsLoggedIn, fireImmediately: true)
+            = applicationState.ObservePropertyChanged(x => x.IsLoggedIn, pushCurrentValueOnSubscribe: true)
                 .ToBindableReactiveProperty(false)
                 .AddTo(ref disposable);
     }

@@ -42,7 +42,7 @@ public class DeveloperToolsPageViewModel : IDisposable
 
     public DeveloperToolsPageViewModel(Drive drive, IFileSystem fileSystem, IPublisher<FileSystemEvent> fileSystemEventPublisher, DriveEnvironments driveEnvironments, TimeProvider timeProvider, DialogService dialogService)
     {
-        IsRecording = drive.ObservePropertyChanged(x => x.IsRecording, fireImmediately: true)
+        IsRecording = drive.ObservePropertyChanged(x => x.IsRecording, pushCurrentValueOnSubscribe: true)
             .ToBindableReactiveProperty(false)
             .AddTo(ref _disposable);
 
@@ -67,7 +67,7 @@ public class DeveloperToolsPageViewModel : IDisposable
         {
             // Relaxed escaping keeps non-ASCII path characters readable in the dump; enums are
             // written as names and null members are omitted.
-            var txt = JsonSerializer.Serialize(fileSystem.GetNodes(), new(JsonSerializerDefaults.General)
+            var txt = JsonSerializer.Serialize(fileSystem.GetNodes(), new JsonSerializerOptions(JsonSerializerDefaults.General)
             {
                 WriteIndented = true,
                 DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull,
@@ -88,7 +88,7 @@ public class DeveloperToolsPageViewModel : IDisposable
         ExportFileProcessesCommand = new ReactiveCommand<Unit>();
         ExportFileProcessesCommand.Subscribe(_ =>
         {
-            var txt = JsonSerializer.Serialize(fileSystem.GetFileProcesses(), new(JsonSerializerDefaults.General)
+            var txt = JsonSerializer.Serialize(fileSystem.GetFileProcesses(), new JsonSerializerOptions(JsonSerializerDefaults.General)
             {
                 WriteIndented = true,
                 DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull,
@@ -121,9 +121,9 @@ public class DeveloperToolsPageViewModel : IDisposable
         ShowToastCommand = new ReactiveCommand<Unit>();
         ShowToastCommand.SubscribeAwait(async (_, ct) =>
         {
-            // Publishes a fake upload-success event with a sample path and user name so the toast
+            // Publishes a test event with a sample path and user name so the toast
             // pipeline can be exercised without an actual upload.
-            fileSystemEventPublisher.Publish(new FileSystemEvent(FileSystemEventType.UploadSucceed, [
+            fileSystemEventPublisher.Publish(new FileSystemEvent(FileSystemEventType.TestEvent, [
                 @"V:\共有フォルダ\Folder\Text.xlsx",
                 "ユーザー001"
             ]));

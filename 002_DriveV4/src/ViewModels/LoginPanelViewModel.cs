@@ -41,7 +41,8 @@ public class LoginPanelViewModel : IDisposable
         IsHealth = applicationState.ObservePropertyChanged(x => x.IsHealth).ToBindableReactiveProperty();
         IsLoginProcessing = applicationState.ObservePropertyChanged(x => x.IsLoginProcessing).ToBindableReactiveProperty();
 
-        SelectedLoginIndex = new BindableReactiveProperty<int>((int)userConfigService.UserConfig.LoginType);
+        // LoginView lists SSO first (index 0), ID / Password second (index 1).
+        SelectedLoginIndex = new BindableReactiveProperty<int>(userConfigService.UserConfig.LoginType == LoginType.Sso ? 0 : 1);
 
         ShowApiServer = App.Current.DebugMode;
         ApiServer = apiSettings.BaseAddress;
@@ -73,7 +74,7 @@ public class LoginPanelViewModel : IDisposable
                     case LoginStatus.Success:
                         await LoginAsync(Company.Value, LoginId.Value, result.DiskSize, result.MaxFolderDepth);
                         break;
-                    case LoginStatus.TwoFactorInput:
+                    case LoginStatus.TwoFactorRequired:
                         var (confirmed, twoFactorType, input) = await dialogService.ShowTwoFactorCodeInputDialogAsync(
                             LocalizeHelper.GetLocalizedString("UI_TwoFactor"),
                             LocalizeHelper.GetLocalizedString("UI_OK"),
@@ -135,7 +136,7 @@ public class LoginPanelViewModel : IDisposable
                 {
                     await LoginAsync(Company.Value, loginResult.LoginId, loginResult.DiskSize, loginResult.MaxFolderDepth);
                 }
-                else if (loginResult.LoginStatus == LoginStatus.Failed)
+                else if (loginResult.LoginStatus == LoginStatus.SingleSignOnFailed)
                 {
                     throw new AuthResult.LoginFailedException("Message_SingleSignOnFailed");
                 }
@@ -181,7 +182,7 @@ public class LoginPanelViewModel : IDisposable
         {
             switch (loginResult.LoginStatus)
             {
-                case LoginStatus.DeviceUnregistered:
+                case LoginStatus.DeviceNotRegistered:
                     await ShowDeviceApplicationDialogAsync(loginResult.DeviceApplicationToken, LocalizeHelper.GetLocalizedString("Message_DeviceNotRegistered"), ct);
                     return true;
                 case LoginStatus.DeviceRejected:
@@ -235,7 +236,7 @@ public class LoginPanelViewModel : IDisposable
         _userConfigService.UserConfig.MaxFolderDepth = maxFolderDepth;
         _userConfigService.UserConfig.AutoLogin = AutoLogin.Value;
         _userConfigService.UserConfig.KeepLoginInfo = KeepLoginInfo.Value;
-        _userConfigService.UserConfig.LoginType = (LoginType)SelectedLoginIndex.Value;
+        _userConfigService.UserConfig.LoginType = SelectedLoginIndex.Value == 0 ? LoginType.Sso : LoginType.Basic;
         if (KeepLoginInfo.Value)
         {
             _userConfigService.UserConfig.Company = company;

@@ -1,4 +1,4 @@
-using Drive4.Localization;
+using DriveV4;
 using DriveV4.Core;
 using DriveV4.Models;
 using R3;

@@ -1,5 +1,5 @@
 using System.Linq;
-using Drive4.Localization;
+using DriveV4;
 using DriveV4.Core;
 using R3;
 

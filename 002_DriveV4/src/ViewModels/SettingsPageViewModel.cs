@@ -163,17 +163,25 @@ public class SettingsPageViewModel : IDisposable
             }
         });
 
-        // The command's executability follows this flag, which starts true.
-        IsCheckUpdating = new BindableReactiveProperty<bool>(true);
-        CheckUpdateCommand = IsCheckUpdating.ToReactiveCommand().AddTo(ref _disposableBag);
+        // The command can run only while no check is running.
+        IsCheckUpdating = new BindableReactiveProperty<bool>(false);
+        CheckUpdateCommand = IsCheckUpdating.Select(x => !x).ToReactiveCommand().AddTo(ref _disposableBag);
         CheckUpdateCommand.SubscribeAwait(async (_, _) =>
         {
-            var answer = await App.Current.CheckUpdateAsync(applicationState, userConfigService);
-            // Only the no-update case shows a dialog here; other answers are left to
-            // CheckUpdateAsync.
-            if (answer == UpdateAnswer.NoUpdate)
+            IsCheckUpdating.Value = true;
+            try
             {
-                await dialogService.ShowDialogAsync("更新プログラム", "アップデートはありませんでした。", "OK");
+                var answer = await App.Current.CheckUpdateAsync(applicationState, userConfigService);
+                // Only the no-update case shows a dialog here; other answers are left to
+                // CheckUpdateAsync.
+                if (answer == UpdateAnswer.None)
+                {
+                    await dialogService.ShowDialogAsync("更新プログラム", "アップデートはありませんでした。", "OK");
+                }
+            }
+            finally
+            {
+                IsCheckUpdating.Value = false;
             }
         });
 

@@ -67,10 +67,11 @@ public class ShellViewModel : IDisposable
             }
         });
 
-        applicationState.ObservePropertyChanged(x => x.IsLoggedIn, pushCurrentValueOnSubscribe: false).Subscribe(x =>
+        applicationState.ObservePropertyChanged(x => x.IsLoggedIn, pushCurrentValueOnSubscribe: true).Subscribe(x =>
         {
             // Menu items hidden by a login change could be the current page, so selection resets
-            // to the first item.
+            // to the first item. The current value is pushed too, so at start the first item (the
+            // dashboard, which shows the login form when logged out) is selected.
             view.AttachFilter(BuildMenuItemFilter(x, applicationState.DeveloperMode, notificationService.NotificationMessages.Count > 0));
             CurrentPage.Value = applicationState.MenuItems[0];
         });

@@ -114,25 +114,25 @@ public class SyncNodeProgressViewModel : IDisposable
                 CurrentCount.Value = 0;
                 break;
 
-            case SyncAllNodesEventType.AddTotalCount:
+            case SyncAllNodesEventType.TotalCountEvent:
                 // Both the add and the set event overwrite the total with the event's count rather
                 // than accumulating it.
                 TotalCount.Value = syncAllNodesEvent.Count;
                 break;
-            case SyncAllNodesEventType.SetTotalCount:
+            case SyncAllNodesEventType.TotalCountFixEvent:
                 TotalCount.Value = syncAllNodesEvent.Count;
                 break;
 
-            case SyncAllNodesEventType.AddCurrentCount:
+            case SyncAllNodesEventType.CurrentCountEvent:
                 CurrentCount.Value += syncAllNodesEvent.Count;
                 break;
 
             // Snaps the progress to complete, for example 480 of 500 becomes 500 of 500.
-            case SyncAllNodesEventType.AlignCurrentCountToTotal:
+            case SyncAllNodesEventType.CurrentCountFull:
                 CurrentCount.Value = TotalCount.Value;
                 break;
 
-            case SyncAllNodesEventType.End:
+            case SyncAllNodesEventType.Complete:
                 break;
             
             default:

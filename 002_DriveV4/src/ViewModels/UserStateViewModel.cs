@@ -88,8 +88,8 @@ public class UserStateViewModel : IDisposable
         lock (nodeSynchronizer.UpstreamRequests.SyncRoot)
         {
             return nodeSynchronizer.UpstreamRequests.Count(x =>
-                x.Status is UpstreamStatus.Requested or UpstreamStatus.Ready
-                    or UpstreamStatus.Uploading or UpstreamStatus.Error);
+                x.Status is UpstreamStatus.Waiting or UpstreamStatus.Queued
+                    or UpstreamStatus.FileUploading or UpstreamStatus.Failed);
         }
     }
 

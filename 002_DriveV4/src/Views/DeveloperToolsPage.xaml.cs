@@ -1,6 +1,7 @@
 namespace DriveV4.Views;
 
 using DriveV4.ViewModels;
+using Microsoft.UI.Xaml.Controls;
 
 public sealed partial class DeveloperToolsPage : Page {
     /// <summary>

@@ -1,6 +1,7 @@
 namespace DriveV4.Views;
 using CommunityToolkit.WinUI;
 using Microsoft.UI.Text;
+using Microsoft.UI.Xaml.Controls;
 
 public sealed partial class DeviceApplicationView : UserControl {
     public DeviceApplicationView() {

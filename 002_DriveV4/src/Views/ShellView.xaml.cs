@@ -43,7 +43,7 @@ public sealed partial class ShellView : IDisposable {
                 // The type is read from the view after closing, so the code is taken from
                 // whichever input the user last chose, TOTP or recovery code.
                 twoFactor.TwoFactorType = viewNew.TwoFactorType;
-                twoFactor.InputResult = viewNew.TwoFactorType == TwoFactorType.Totp ? viewNew.TotpCode : viewNew.RecoveryCode;
+                twoFactor.InputResult = viewNew.TwoFactorType == TwoFactorType.TotpCode ? viewNew.TotpCode : viewNew.RecoveryCode;
                 twoFactor.Result = result;
             } else if (x is SimpleDialogMessage simpleDialogMessage) {
                 var dialog = new ContentDialog {
