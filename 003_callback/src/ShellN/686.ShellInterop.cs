@@ -1,8 +1,8 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using static callback.ZenteVan.Core.WindowsPropertySystem;
-using static callback.ZenteVan.Core.WindowsShell;
+using callback.ZenteVan.Core.WindowsPropertySystem;
+using callback.ZenteVan.Core.WindowsShell;
 using callback.ZenteVan.Core;
 
 namespace ShellN

@@ -5,6 +5,7 @@ using System.Runtime.InteropServices.ComTypes;
 using callback.ZenteVan.Core;
 using callback.ZenteVan.Core.Utilities;
 using callback.ZenteVan.Core.WindowsPropertySystem;
+using WindowsShell = callback.ZenteVan.Core.WindowsShell;
 
 namespace ShellN;
 
@@ -209,13 +210,14 @@ internal static class Extensions
         value = prop.Value;
         return true;
     }
+}
 
     /// <summary>
     /// Field order and buffer sizes must match the native SHFILEINFO: 260 is MAX_PATH, and 80
     /// characters hold the type name.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
-    private struct SHFILEINFO
+    public struct SHFILEINFO
     {
         public IntPtr hIcon;
         public int iIcon;
@@ -227,4 +229,3 @@ internal static class Extensions
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 80)]
         public string szTypeName;
     }
-}

@@ -1,8 +1,9 @@
+using SIATTRIBFLAGS = callback.ZenteVan.Core.Utilities.ShellUtilities.SIATTRIBFLAGS;
 using System;
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
-using static callback.ZenteVan.Core.WindowsPropertySystem;
-using static callback.ZenteVan.Core.WindowsShell;
+using callback.ZenteVan.Core.WindowsPropertySystem;
+using callback.ZenteVan.Core.WindowsShell;
 
 namespace ShellN
 {

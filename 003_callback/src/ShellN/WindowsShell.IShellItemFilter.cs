@@ -1,5 +1,5 @@
 using System.Runtime.InteropServices;
-using static callback.ZenteVan.Core.WindowsShell;
+using callback.ZenteVan.Core.WindowsShell;
 
 namespace ShellN
 {

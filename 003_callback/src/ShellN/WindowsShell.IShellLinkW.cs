@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Text;
-using static callback.ZenteVan.Core.WindowsShell;
+using callback.ZenteVan.Core.WindowsShell;
 
 namespace ShellN
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using callback.ZenteVan.Core.Utilities;
-using static callback.ZenteVan.Core.WindowsShell;
+using callback.ZenteVan.Core.WindowsShell;
 
 namespace ShellN
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using static callback.ZenteVan.Core.WindowsShell;
+using callback.ZenteVan.Core.WindowsShell;
 
 namespace ShellN
 {

@@ -11,6 +11,7 @@ using callback.ZenteVan.Core.WindowsShell;
 using callback.ZenteVan.Core.WindowsPropertySystem;
 using callback.ZenteVan.Core.Client;
 using callback.ZenteVan.Core.Utilities;
+using WindowsPropertySystem = callback.ZenteVan.Core.WindowsPropertySystem;
 
 namespace nsoftware.core
 {

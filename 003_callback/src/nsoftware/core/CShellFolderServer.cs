@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Runtime.InteropServices;
+using WindowsShell = callback.ZenteVan.Core.WindowsShell;
+using WindowsPropertySystem = callback.ZenteVan.Core.WindowsPropertySystem;
 
 namespace nsoftware.core
 {

@@ -8,6 +8,8 @@ using callback.ZenteVan.Core;
 using callback.ZenteVan.Core.WindowsShell;
 using callback.ZenteVan.Core.WindowsPropertySystem;
 using callback.ZenteVan.Core.Utilities;
+using WindowsShell = callback.ZenteVan.Core.WindowsShell;
+using WindowsPropertySystem = callback.ZenteVan.Core.WindowsPropertySystem;
 
 namespace nsoftware.core {
   class CShellSimpleFolder : ShellFolder

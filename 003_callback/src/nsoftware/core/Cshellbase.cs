@@ -9,7 +9,6 @@ using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 #else
 using System.Runtime.InteropServices.ComTypes;
-using StandardOle;
 #endif
 using System.Text;
 using System.Threading;
@@ -18,7 +17,6 @@ using System.Drawing;
 using System.Reflection;
 
 using callback.ZenteVan.Core;
-using callback.ZenteVan.Core.Reconnect;
 using callback.ZenteVan.Core.Utilities;
 using callback.ZenteVan.Core.WindowsPropertySystem;
 using callback.ZenteVan.Core.WindowsShell;

@@ -7,7 +7,6 @@ using System.Text;
 using callback.ZenteVan.Core;
 using callback.ZenteVan.Core.Utilities;
 using callback.ZenteVan.Core.Client;
-using callback.ZenteVan.Core.Shell;
 
 namespace nsoftware.core {
 	// ***** class CShellMenu: Extended context menu support

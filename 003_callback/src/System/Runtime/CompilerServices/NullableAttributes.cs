@@ -6,6 +6,9 @@ namespace System.Runtime.CompilerServices
                             AllowMultiple = false, Inherited = false)]
     internal sealed partial class NullableContextAttribute : Attribute
     {
+        /// <summary>The nullability flag the attribute was given.</summary>
+        public readonly byte Flag;
+
         /// <summary>Initializes the attribute with the given nullability flag.</summary>
         public NullableContextAttribute(byte flag) => Flag = flag;
     }
@@ -17,6 +20,9 @@ namespace System.Runtime.CompilerServices
                             AllowMultiple = false, Inherited = false)]
     internal sealed partial class NullableAttribute : Attribute
     {
+        /// <summary>The nullability flags the attribute was given.</summary>
+        public readonly byte[] NullableFlags;
+
         /// <summary>Initializes the attribute with a single nullability flag.</summary>
         public NullableAttribute(byte flag) => NullableFlags = new byte[] { flag };
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using callback.ZenteVan.Core.WindowsPropertySystem;
-using PROPVARIANT = callback.ZenteVan.Core.WindowsPropertySystem.PROPVARIANT;
 
 #nullable enable
 

@@ -6,7 +6,6 @@ using callback.ZenteVan.Core.Client;
 using callback.ZenteVan.Core.Utilities;
 using System.Collections.Generic;
 using System.Linq;
-using callback.ZenteVan.Core.Interop;
 using System.Threading.Tasks;
 using nsoftware.core;
 

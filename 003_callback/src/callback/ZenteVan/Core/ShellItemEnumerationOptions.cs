@@ -3,7 +3,7 @@ namespace callback.ZenteVan.Core {
     using System.Linq.Expressions;
     using callback.ZenteVan.Core.Ipc;
     using callback.ZenteVan.Core.Utilities;
-    using static callback.ZenteVan.Core.WindowsShell;
+    using callback.ZenteVan.Core.WindowsShell;
 
     /// <summary>
     /// Provide options for item enumeration.

@@ -7,7 +7,7 @@ namespace callback.ZenteVan.Core {
     using System.Text;
     using callback.ZenteVan.Core.Utilities;
     using Extensions = callback.ZenteVan.Core.Utilities.Extensions;
-    using static WindowsShell;
+    using WindowsShell;
 
     /// <summary>
     /// An item in an ID list.

@@ -7,7 +7,7 @@ namespace callback.ZenteVan.Core {
     using System.Runtime.InteropServices;
     using callback.ZenteVan.Core.Ipc;
     using callback.ZenteVan.Core.Utilities;
-    using static callback.ZenteVan.Core.WindowsShell;
+    using callback.ZenteVan.Core.WindowsShell;
 
     /// <summary>
     /// A list of <see cref="ShellItemId"/>.

@@ -9,8 +9,6 @@ using callback.ZenteVan.Core.Ipc;
 using callback.ZenteVan.Core.Utilities;
 using callback.ZenteVan.Core.WindowsPropertySystem;
 using callback.ZenteVan.Core.WindowsShell;
-using callback.ZenteVan.Core.WindowsStructuredStoragePropertiesNonVistaEditionsDll;
-using static callback.ZenteVan.Core.WindowsShell.Win32Methods;
 using Item = callback.ZenteVan.Core.WindowsShell.Item;
 using STGM = callback.ZenteVan.Core.WindowsShell.STGM;
 
@@ -61,7 +59,7 @@ namespace callback.ZenteVan.Core.Handlers
         /// </summary>
         protected virtual object Site { get; set; }
 
-        protected virtual void Trace(TraceLevel level, string value, [CallerMemberName] string methodName = null)
+        protected virtual void Trace(TraceLevel level, string value = null, [CallerMemberName] string methodName = null)
         {
             ShellFolderServer.Trace(level, methodName + ": " + value);
         }

@@ -258,7 +258,7 @@ namespace callback.ZenteVan.Core.Ipc
             }
         }
 
-        public static PropertyStore GetPropertyStore(long nativeCookie, int processId, bool allowDefault)
+        public static PropertyStore GetPropertyStore(long nativeCookie, int processId, bool allowDefault = true)
         {
             return Get<PropertyStore>(new IpcCookie(IpcCookieType.PropertyStore, nativeCookie, processId), allowDefault);
         }
@@ -273,12 +273,12 @@ namespace callback.ZenteVan.Core.Ipc
             return Get<ShellContent>(new IpcCookie(IpcCookieType.ShellContent, nativeCookie, processId), allowDefault);
         }
 
-        public static IEnumerator<ShellItem> GetShellItemIEnumerator(long nativeCookie, int processId, bool allowDefault)
+        public static IEnumerator<ShellItem> GetShellItemIEnumerator(long nativeCookie, int processId, bool allowDefault = true)
         {
             return Get<IEnumerator<ShellItem>>(new IpcCookie(IpcCookieType.ShellItemIEnumerator, nativeCookie, processId), allowDefault);
         }
 
-        public static List<ShellItem> GetShellItemList(long nativeCookie, int processId, bool allowDefault)
+        public static List<ShellItem> GetShellItemList(long nativeCookie, int processId, bool allowDefault = true)
         {
             return Get<List<ShellItem>>(new IpcCookie(IpcCookieType.ShellItemList, nativeCookie, processId), allowDefault);
         }

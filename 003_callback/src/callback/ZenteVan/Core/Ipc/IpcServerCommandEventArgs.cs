@@ -1,6 +1,5 @@
 using System;
 using callback.ZenteVan.Core.WindowsShell;
-using callback.ZenteVan.Core.WindowsStructuredStoragePropertiesNonVistaEditionsDll;
 
 namespace callback.ZenteVan.Core.Ipc
 {

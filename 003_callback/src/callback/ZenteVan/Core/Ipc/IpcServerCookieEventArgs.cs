@@ -2,8 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using callback.ZenteVan.Core.WindowsPropertySystem;
 using callback.ZenteVan.Core.WindowsShell;
-using callback.ZenteVan.Core.WindowsStructuredStoragePropertiesNonVistaEditionsDll;
-using static callback.ZenteVan.Core.WindowsShell.Win32Methods;
 
 namespace callback.ZenteVan.Core.Ipc
 {

@@ -4,7 +4,6 @@ using System.Security.Principal;
 using System.Runtime.InteropServices;
 using System.ComponentModel;
 using callback.ZenteVan.Core.WindowsShell;
-using callback.ZenteVan.Core.WindowsStructuredStoragePropertiesNonVistaEditionsDll;
 
 namespace callback.ZenteVan.Core.Ipc
 {

@@ -3,8 +3,6 @@ using System.Runtime.InteropServices;
 using System.ComponentModel;
 using callback.ZenteVan.Core.WindowsPropertySystem;
 using callback.ZenteVan.Core.WindowsShell;
-using callback.ZenteVan.Core.WindowsStructuredStoragePropertiesNonVistaEditionsDll;
-using static callback.ZenteVan.Core.WindowsShell.Win32Methods;
 
 namespace callback.ZenteVan.Core.Ipc
 {

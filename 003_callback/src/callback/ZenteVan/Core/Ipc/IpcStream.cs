@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using callback.ZenteVan.Core.WindowsShell;
-using callback.ZenteVan.Core.WindowsStructuredStoragePropertiesNonVistaEditionsDll;
 // ReSharper disable UnusedParameter.Global
 // ReSharper disable UnusedMemberInSuper.Global
 

@@ -1,5 +1,6 @@
 using callback.ZenteVan.Core.Synchronization;
 using callback.ZenteVan.Core.Utilities;
+using quarora.ZenteVan.Core.Synchronization;
 using SqlNado;
 using SqlNado.Utilities;
 using System;

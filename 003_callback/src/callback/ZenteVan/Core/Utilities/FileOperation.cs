@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using callback.ZenteVan.Core.Diagnostics;
 using callback.ZenteVan.Core.WindowsPropertySystem;
 using callback.ZenteVan.Core.WindowsShell;
 

@@ -1,6 +1,4 @@
 using System;
-using callback.ZenteVan.Extensions;
-using static callback.ZenteVan.Utilities.NativeMethods;
 namespace callback.ZenteVan.Core.Utilities
 {
     /// <summary>

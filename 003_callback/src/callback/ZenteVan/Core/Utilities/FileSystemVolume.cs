@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
-using callback.ZenteVan.Extensions;
 namespace callback.ZenteVan.Core.Utilities
 {
     /// <summary>

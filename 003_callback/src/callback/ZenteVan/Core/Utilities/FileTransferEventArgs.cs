@@ -2,9 +2,7 @@ using System;
 using WindowsShell = callback.ZenteVan.Core.WindowsShell;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using callback.ZenteVan.Extensions;
 using System.Runtime.CompilerServices;
-using ShellUtilities = callback.ZenteVan.Core.Utilities.Utilities;
 using ShellN;
 
 namespace callback.ZenteVan.Core.Utilities

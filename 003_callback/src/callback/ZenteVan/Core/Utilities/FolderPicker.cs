@@ -5,7 +5,6 @@ using System.Runtime.InteropServices.ComTypes;
 using System.Runtime.CompilerServices;
 using System.Diagnostics.CodeAnalysis;
 using ShellN;
-using static callback.ZenteVan.Utilities.NativeMethods;
 
 namespace callback.ZenteVan.Core.Utilities
 {

@@ -2,11 +2,8 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using callback.ZenteVan.Extensions;
 using WindowsShell = callback.ZenteVan.Core.WindowsShell;
-using static callback.ZenteVan.Utilities.NativeMethods;
 using ShellN;
-using ShellUtilities = callback.ZenteVan.Core.Utilities.Utilities;
 
 namespace callback.ZenteVan.Core.Utilities
 {

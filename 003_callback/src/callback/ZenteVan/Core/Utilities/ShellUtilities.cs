@@ -11,7 +11,6 @@ using System.Threading;
 using Microsoft.Win32;
 using callback.ZenteVan.Core.Ipc;
 using callback.ZenteVan.Core.WindowsPropertySystem;
-using callback.ZenteVan.Core.WindowsPropertySystem.PropertySystem;
 using callback.ZenteVan.Core.WindowsShell;
 
 namespace callback.ZenteVan.Core.Utilities

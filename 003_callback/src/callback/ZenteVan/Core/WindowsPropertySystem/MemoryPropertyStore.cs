@@ -1,4 +1,3 @@
-using PropertySystem;
 using ShellN;
 using System;
 using System.Collections.Generic;
@@ -20,17 +19,17 @@ namespace callback.ZenteVan.Core.WindowsPropertySystem
     /// </summary>
     public sealed class MemoryPropertyStore : IEnumerable<KeyValuePair<PropertyKey, object>>
     {
-        private readonly IPropertyStore _store;
+        private readonly PropertySystem.IPropertyStore _store;
         private readonly INamedPropertyStore _namedStore;
-        private readonly IPropertyBag _bag;
+        private readonly PropertySystem.IPropertyBag _bag;
 
         [DllImport("propsys")]
         internal static extern HRESULT PSCreateMemoryPropertyStore(
-            [MarshalAs(UnmanagedType.LPStruct)] Guid riid, out IPropertyStore store);
+            [MarshalAs(UnmanagedType.LPStruct)] Guid riid, out PropertySystem.IPropertyStore store);
 
         [DllImport("propsys")]
         private static extern HRESULT PSCreateMemoryPropertyStore(
-            [MarshalAs(UnmanagedType.LPStruct)] Guid riid, out IPersistSerializedPropStorage storage);
+            [MarshalAs(UnmanagedType.LPStruct)] Guid riid, out PropertySystem.IPersistSerializedPropStorage storage);
 
         /// <summary>
         /// COM calls through this interface by slot position, so the methods must stay in the
@@ -111,12 +110,12 @@ namespace callback.ZenteVan.Core.WindowsPropertySystem
                 _stream.Flush();
             }
 
-            public void Stat(out System.Runtime.InteropServices.ComTypes.STATSTG pstatstg, int grfStatFlag)
+            public void Stat(out global::System.Runtime.InteropServices.ComTypes.STATSTG pstatstg, int grfStatFlag)
             {
                 // Type 2 is STGTY_STREAM. grfMode uses the STGM access values: 0 is read, 1 is
                 // write and 2 is read/write. A stream that can neither read nor write is reported
                 // as an IOException.
-                pstatstg = new System.Runtime.InteropServices.ComTypes.STATSTG {type = 2, cbSize = _stream.Length, grfMode = 0};
+                pstatstg = new global::System.Runtime.InteropServices.ComTypes.STATSTG {type = 2, cbSize = _stream.Length, grfMode = 0};
                 if (_stream.CanRead && _stream.CanWrite) pstatstg.grfMode |= 2;
                 else if (_stream.CanRead) pstatstg.grfMode |= 0;
                 else if (_stream.CanWrite) pstatstg.grfMode |= 1;
@@ -153,7 +152,7 @@ namespace callback.ZenteVan.Core.WindowsPropertySystem
             PSCreateMemoryPropertyStore(typeof(IPropertyStore).GUID, out _store)
                 .ThrowOnError();
             _namedStore = _store as INamedPropertyStore;
-            _bag = _store as IPropertyBag;
+            _bag = _store as PropertySystem.IPropertyBag;
         }
 
         /// <summary>
@@ -575,7 +574,7 @@ namespace callback.ZenteVan.Core.WindowsPropertySystem
             }
         }
 
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        global::System.Collections.IEnumerator global::System.Collections.IEnumerable.GetEnumerator()
         {
             return GetEnumerator();
         }

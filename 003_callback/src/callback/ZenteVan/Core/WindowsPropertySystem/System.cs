@@ -1,7 +1,5 @@
 namespace callback.ZenteVan.Core.WindowsPropertySystem
 {
-    using WindowsPropertyStore;
-
     public static partial class  System
     {
         /// <summary>

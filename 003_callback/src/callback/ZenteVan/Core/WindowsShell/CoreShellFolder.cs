@@ -263,7 +263,7 @@ namespace callback.ZenteVan.Core.WindowsShell
                 // tuple.
                 if (hr.IsError)
                     return null;
-                return new Tuple<int, ShellItemIdList, SFGAO>(chEaten, ShellItemIdList.FromPointer(pidl, cloneNew: true), outAttrs);
+                return new Tuple<int, ShellItemIdList, SFGAO>(chEaten, ShellItemIdList.FromPointer(pidl), outAttrs);
             }
             else
             {
@@ -277,7 +277,7 @@ namespace callback.ZenteVan.Core.WindowsShell
                     outAttrs = (SFGAO)Marshal.ReadInt32(bufSfgao.Pointer);
                     if (hr.IsError)
                         return null;
-                    return new Tuple<int, ShellItemIdList, SFGAO>(chEaten, ShellItemIdList.FromPointer(pidl, cloneNew: true), outAttrs);
+                    return new Tuple<int, ShellItemIdList, SFGAO>(chEaten, ShellItemIdList.FromPointer(pidl), outAttrs);
                 }
             }
         }
@@ -399,7 +399,7 @@ namespace callback.ZenteVan.Core.WindowsShell
         {
             _folder.SetNameOf(hwnd, pidl, name, flags, out var ppidlNew).ThrowOnError(throwOnError);
             // The new id is cloned into a ShellItemIdList.
-            return ShellItemIdList.FromPointer(ppidlNew, cloneNew: true);
+            return ShellItemIdList.FromPointer(ppidlNew);
         }
 
         public ShellItemIdList SetNameOf(IWithIdList idList, string name, SHGDNF flags = SHGDNF.SHGDN_NORMAL, bool throwOnError = true)
@@ -409,7 +409,7 @@ namespace callback.ZenteVan.Core.WindowsShell
             return idList.WithPointer(p =>
             {
                 _folder.SetNameOf(hwnd, p, name, flags, out var ppidlNew).ThrowOnError(throwOnError);
-                return ShellItemIdList.FromPointer(ppidlNew, cloneNew: true);
+                return ShellItemIdList.FromPointer(ppidlNew);
             });
         }
         #endregion
@@ -471,7 +471,7 @@ namespace callback.ZenteVan.Core.WindowsShell
                 return null;
             if (persistFolder2.GetCurFolder(out var ptr).IsError || ptr == IntPtr.Zero)
                 return null;
-            return ShellItemIdList.FromPointer(ptr, cloneNew: true);
+            return ShellItemIdList.FromPointer(ptr);
         }
         #endregion
     }

@@ -249,11 +249,12 @@ namespace callback.ZenteVan.Core.WindowsShell
             var enumItems = (IEnumShellItems)enumObj;
             while (true)
             {
+                IShellItem item;
                 try
                 {
                     // Any result other than S_OK, including S_FALSE at the end, stops the
                     // enumeration.
-                    if (enumItems.Next(1, out IShellItem item, out _) != HRESULT.S_OK) break;
+                    if (enumItems.Next(1, out item, out _) != HRESULT.S_OK) break;
                 }
                 catch
                 {

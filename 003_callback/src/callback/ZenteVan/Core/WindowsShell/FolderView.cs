@@ -454,7 +454,7 @@ namespace callback.ZenteVan.Core.WindowsShell;
                 // number yielded can be smaller than count.
                 if (item != null)
                 {
-                    var wp = Item.FromItem(item);
+                    var wp = Item.FromItem(item, false);
                     if (wp != null)
                     {
                         yield return wp;
@@ -700,7 +700,7 @@ namespace callback.ZenteVan.Core.WindowsShell;
                     // are never seen by the caller.
                     try
                     {
-                        var wp = Item.FromItem(item);
+                        var wp = Item.FromItem(item, false);
                         if (wp == null) continue;
                         if (predicate(wp))
                         {
@@ -763,7 +763,7 @@ namespace callback.ZenteVan.Core.WindowsShell;
 
                 if (item is IShellItem si)
                 {
-                    return Item.FromItem(si);
+                    return Item.FromItem(si, false);
                 }
             }
 

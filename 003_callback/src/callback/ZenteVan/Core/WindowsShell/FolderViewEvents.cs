@@ -202,7 +202,7 @@ namespace callback.ZenteVan.Core.WindowsShell;
             // The view's background object is asked for IDispatch. This object raises the folder
             // view events. The call always throws on failure, because a sink cannot be attached
             // without it.
-            view.GetItemObject(SVGIO.SVGIO_BACKGROUND, typeof(IDispatch).GUID, out var result).ThrowOnError(true);
+            view.GetItemObject((uint)SVGIO.SVGIO_BACKGROUND, typeof(IDispatch).GUID, out var result).ThrowOnError(true);
             // The null-forgiving operator is used because ThrowOnError(true) has already thrown if
             // the call failed.
             return result!;

@@ -7,7 +7,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Threading;
-using callback.ZenteVan.Core.WindowsShell.ShellN;
+using ShellN;
 using static callback.ZenteVan.Core.Utilities.ShellUtilities;
 
 namespace callback.ZenteVan.Core.WindowsShell
@@ -453,7 +453,7 @@ namespace callback.ZenteVan.Core.WindowsShell
                     if (throwOnError) throw new Win32Exception(Marshal.GetLastWin32Error());
                     continue;
                 }
-                else if (item.fType == MIIT.MIIT_STRING)
+                else if (item.fType == MFT.MFT_STRING)
                 {
                     // GetMenuItemInfo first reported only the text length in cch, without the
                     // terminator; the buffer is sized and cch raised by one so the second call can

@@ -5,12 +5,9 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
-using callback.ZenteVan.Core.Resources;
 using callback.ZenteVan.Core.Utilities;
 using callback.ZenteVan.Core.WindowsPropertySystem;
 using callback.ZenteVan.Core.WindowsShell;
-using callback.ZenteVan.Core.WindowsShell.Controls;
-using callback.ZenteVan.Core.WindowsShell.Serialization;
 
 namespace callback.ZenteVan.Core.WindowsShell
 {

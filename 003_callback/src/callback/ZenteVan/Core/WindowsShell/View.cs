@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Runtime.InteropServices;
 using ShellN;
-using callback.ZenteVan.Core.Serialization;
 using callback.ZenteVan.Core.Utilities;
 using callback.ZenteVan.Core.WindowsPropertySystem;
 using IShellView = ShellN.IShellView;

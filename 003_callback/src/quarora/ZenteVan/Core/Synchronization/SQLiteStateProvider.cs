@@ -13,8 +13,9 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
-using quarora.ZenteVan.Core.Ipc;
-using quarora.ZenteVan.Core.Utilities;
+using callback.ZenteVan.Core.Ipc;
+using callback.ZenteVan.Core.Utilities;
+using callback.ZenteVan.Core.Synchronization;
 
 namespace quarora.ZenteVan.Core.Synchronization {
     internal sealed class SQLiteStateProvider : ISyncStateProvider, ISyncStateProvider2, ISyncStateProviderEvents, IServiceProvider, IDisposable {
