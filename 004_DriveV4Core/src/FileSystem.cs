@@ -2878,6 +2878,11 @@ public class FileSystem : BindableBase, IFileSystem, IAsyncDisposable
             return;
         }
         _nodes[targetNode.FullPath] = targetNode with { NodeStatus = NodeStatus.Normal, NodeSyncStatus = NodeSyncStatus.Normal };
+        // MoveFolder marked the folder's descendants Moved with it; they settle with it.
+        foreach (var child in GetAllChildren(targetNode.FullPath).Where(x => x.NodeStatus == NodeStatus.Moved))
+        {
+            _nodes[child.FullPath] = child with { NodeStatus = NodeStatus.Normal };
+        }
     }
 
     private void OnMovedConflict(Node targetNode, Node? conflictNode)

@@ -47,7 +47,8 @@ public sealed class TestApp : IDisposable
         var folder = Directory.CreateTempSubdirectory().FullName;
         var environments = new DriveEnvironments(Path.Combine(folder, "data"), Path.Combine(folder, "stash"));
         Directory.CreateDirectory(environments.FileContentsFolder);
-        Directory.CreateDirectory(environments.LogFolder);
+        // The folders App.CheckEnvironments makes (the dev log folder holds the log folder).
+        Directory.CreateDirectory(environments.DevLogFolder);
         var userConfigService = new UserConfigService(environments.AppDataFolder);
         userConfigService.Load();
 
