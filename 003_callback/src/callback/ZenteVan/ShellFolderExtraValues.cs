@@ -30,7 +30,7 @@ internal class ShellFolderExtraValues:LicenseProvider{
 			string lic2 = null;
 			int foundIn = 0;
 			try {
-				lic2 = KeyCheck.CheckMachineKey(1, type, out foundIn);
+				lic2 = KeyCheck.CheckMachineKey(1, type, ref foundIn);
 			} catch (Exception) {}
 			if (lic2 != null) {
 				context.SetSavedLicenseKey(type, lic2);

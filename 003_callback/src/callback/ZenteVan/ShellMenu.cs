@@ -227,7 +227,7 @@ public class ShellMenu: Component, IShellmenuEvents {
 			string result = null;
 			try {
 				int foundIn = 0;
-				rtk=result=KeyCheck.CheckMachineKey(2, typeof(ShellMenu), out foundIn);
+				rtk=result=KeyCheck.CheckMachineKey(2, typeof(ShellMenu), ref foundIn);
 			} catch (Exception) {}
 			return result==null? "":result;
 		}

@@ -28,7 +28,7 @@ internal class ShellMenuExtraValues:LicenseProvider{
 			string lic2 = null;
 			int foundIn = 0;
 			try {
-				lic2 = KeyCheck.CheckMachineKey(2, type, out foundIn);
+				lic2 = KeyCheck.CheckMachineKey(2, type, ref foundIn);
 			} catch (Exception) {}
 			if (lic2 != null) {
 				context.SetSavedLicenseKey(type, lic2);

@@ -8,7 +8,7 @@ using System.Security.Cryptography;
 using nsoftware.core;
 
 namespace callback.ZenteVan {
-  [nsoftware.core.LicenseProvider(typeof(ShellNotifyExtraValues))]
+  [LicenseProvider(typeof(ShellNotifyExtraValues))]
   [DefaultEvent("OnItemChanged")]
   public class ShellNotify : Component, IShellnotifyEvents {
     private CShellNotify obj;

@@ -12,6 +12,7 @@ using callback.ZenteVan.Core.WindowsPropertySystem;
 using callback.ZenteVan.Core.Client;
 using callback.ZenteVan.Core.Utilities;
 using WindowsPropertySystem = callback.ZenteVan.Core.WindowsPropertySystem;
+using RegistryValueKind = Microsoft.Win32.RegistryValueKind;
 
 namespace nsoftware.core
 {

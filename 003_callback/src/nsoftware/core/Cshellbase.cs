@@ -17,12 +17,241 @@ using System.Drawing;
 using System.Reflection;
 
 using callback.ZenteVan.Core;
+using callback.ZenteVan.Core.Client;
 using callback.ZenteVan.Core.Utilities;
 using callback.ZenteVan.Core.WindowsPropertySystem;
 using callback.ZenteVan.Core.WindowsShell;
 
 namespace nsoftware.core 
 {
+  /// <summary>
+  /// Formats of a selected item's name: fnPath is its file-system path; lower values give the
+  /// PIDL as hex.
+  /// </summary>
+  internal enum FileNameFormats {
+    fnPath = 1,
+  }
+
+  /// <summary>
+  /// Base of the shell components (CShellFolder, CShellMenu, CShellOverlays): the native proxy
+  /// they work through (ProxyPath, found by licence id otherwise), the registration scope, the
+  /// settings they share (IPC format, how the proxy starts the server) and the helpers for
+  /// PIDLs. The derived class gives the runtime key, the licence id and its product GUID.
+  /// </summary>
+  internal abstract class CShellBase : Cnx {
+    /// <summary>
+    /// Parent of the installed projects' keys, under HKCU or HKLM; the project key is this name
+    /// followed by the product GUID.
+    /// </summary>
+    protected internal const string ProjectsRegKeyName = NativeProxy.ProjectsKeyName;
+
+    private const int SCOPE_CURRENT_USER = 1;
+
+    protected internal string _pathToDLL = "";
+    protected internal bool _perUserInstallation = true;
+    private int _scope = SCOPE_CURRENT_USER;
+    protected internal string _ipcFormat = null;
+    protected internal bool _throwOnDuplicateEndPoint = true;
+    protected internal string _serverStartCommandLine = "";
+    protected internal string _serverStartOperation = "";
+    protected internal string _serverStartArguments = "";
+    protected internal string _serverStartWorkingDirectory = "";
+    /// <summary>
+    /// SW_SHOWNORMAL.
+    /// </summary>
+    protected internal int _serverStartShowOption = 1;
+    /// <summary>
+    /// Milliseconds; a negative value means the default of 5 seconds.
+    /// </summary>
+    protected internal int _serverStartTimeToWait = -1;
+
+    protected internal CShellBase(object syncObj) : base(syncObj) {
+    }
+
+    // ***** Implemented by the components
+
+    /// <summary>
+    /// The runtime key the component was given.
+    /// </summary>
+    protected abstract string GetRTK();
+
+    /// <summary>
+    /// The licence id the proxy and the product GUID are looked up by.
+    /// </summary>
+    protected abstract string GetLicenseId();
+
+    public abstract string GetProxyID();
+
+    public abstract string GetProductGUID();
+
+    protected abstract bool IsInstalled();
+
+    // ***** Properties
+
+    public string GetProxyPath() {
+      return _pathToDLL;
+    }
+
+    public void SetProxyPath(string value) {
+      _pathToDLL = value ?? "";
+    }
+
+    /// <summary>
+    /// 1 registers for the current user (HKCU); any other value for all users (HKLM).
+    /// </summary>
+    public int GetScope() {
+      return _scope;
+    }
+
+    public void SetScope(int value) {
+      _scope = value;
+      _perUserInstallation = value == SCOPE_CURRENT_USER;
+    }
+
+    // ***** Methods
+
+    /// <summary>
+    /// Hands the runtime key and product to the native proxy, the one at ProxyPath or else the
+    /// one of the licence id.
+    /// </summary>
+    public void Do_Initialize() {
+      try {
+        if (!string.IsNullOrEmpty(_pathToDLL)) {
+          AdjustDllPath();
+        }
+        ShellFolderServer.Initialize(_pathToDLL, GetRTK(), GetProduct());
+      } catch (ZenteVanCoreException e) {
+        throw new CoreException(e.Code, e.Message);
+      }
+    }
+
+    protected internal override string Do_Config(ConfigSetting config) {
+      if (config.Matches("ThrowOnDuplicateEndpoint")) {
+        if (config.IsQuery()) {
+          return "" + _throwOnDuplicateEndPoint;
+        }
+        _throwOnDuplicateEndPoint = config.GetValueAsBoolean();
+      } else if (config.Matches("IPCFormat")) {
+        if (config.IsQuery()) {
+          return _ipcFormat ?? "";
+        }
+        _ipcFormat = config.GetValueAsString();
+      } else if (config.Matches("ServerStartCommandLine")) {
+        if (config.IsQuery()) {
+          return _serverStartCommandLine;
+        }
+        _serverStartCommandLine = config.GetValueAsString();
+      } else if (config.Matches("ServerStartOperation")) {
+        if (config.IsQuery()) {
+          return _serverStartOperation;
+        }
+        _serverStartOperation = config.GetValueAsString();
+      } else if (config.Matches("ServerStartArguments")) {
+        if (config.IsQuery()) {
+          return _serverStartArguments;
+        }
+        _serverStartArguments = config.GetValueAsString();
+      } else if (config.Matches("ServerStartWorkingDirectory")) {
+        if (config.IsQuery()) {
+          return _serverStartWorkingDirectory;
+        }
+        _serverStartWorkingDirectory = config.GetValueAsString();
+      } else if (config.Matches("ServerStartShowOption")) {
+        if (config.IsQuery()) {
+          return "" + _serverStartShowOption;
+        }
+        _serverStartShowOption = config.GetValueAsInteger();
+      } else if (config.Matches("ServerStartTimeToWait")) {
+        if (config.IsQuery()) {
+          return "" + _serverStartTimeToWait;
+        }
+        _serverStartTimeToWait = config.GetValueAsInteger();
+      } else {
+        return base.Do_Config(config);
+      }
+      return "";
+    }
+
+    // ***** Helpers
+
+    /// <summary>
+    /// The GUID of the project installed for a licence id: the id of its native proxy, braced
+    /// and upper-case ("{...}"), or "" when no proxy of that licence id is found.
+    /// </summary>
+    public string GetProductGUID(string licenseId) {
+      NativeProxy proxy = FindProxy(licenseId);
+      return proxy == null ? "" : proxy.ProxyId.ToString("B").ToUpperInvariant();
+    }
+
+    /// <summary>
+    /// The native proxy of this component's licence id, or null.
+    /// </summary>
+    protected internal NativeProxy FindProxy() {
+      return FindProxy(GetProxyID());
+    }
+
+    private static NativeProxy FindProxy(string licenseId) {
+      try {
+        return NativeProxy.GetByLID(licenseId);
+      } catch (ZenteVanCoreException) {
+        return null;
+      }
+    }
+
+    /// <summary>
+    /// A ProxyPath naming a folder (the install folder, say) is replaced by the path of the
+    /// proxy DLL in it that this process can load: the one of its architecture.
+    /// </summary>
+    protected internal void AdjustDllPath() {
+      if (!Directory.Exists(_pathToDLL)) {
+        return;
+      }
+      NativeProxyArchitecture architecture;
+      if (!Enum.TryParse(RuntimeInformation.ProcessArchitecture.ToString(), true, out architecture)) {
+        architecture = NativeProxyArchitecture.Invalid;
+      }
+      _pathToDLL = NativeProxy.GetNativeAssemblyName(architecture, _pathToDLL, true, true);
+    }
+
+    /// <summary>
+    /// The value of a public property of the component (its RuntimeLicense), as a string; ""
+    /// when it has none.
+    /// </summary>
+    protected static string GetPropertyValue(object component, string propertyName) {
+      PropertyInfo property = component.GetType().GetProperty(propertyName, BindingFlags.Public | BindingFlags.Instance);
+      object value = property == null ? null : property.GetValue(component, null);
+      return value == null ? "" : value.ToString();
+    }
+
+    /// <summary>
+    /// Upper-case hex of the bytes; "" for null.
+    /// </summary>
+    internal static string BinaryToHex(byte[] data) {
+      return data == null ? "" : Convert.ToHexString(data);
+    }
+
+    /// <summary>
+    /// The bytes of a hex string; null when it is empty, of odd length or not hex.
+    /// </summary>
+    internal static byte[] HexToBinary(string hex) {
+      if (string.IsNullOrEmpty(hex) || hex.Length % 2 != 0) {
+        return null;
+      }
+      try {
+        return Convert.FromHexString(hex);
+      } catch (FormatException) {
+        return null;
+      }
+    }
+
+    /// <summary>
+    /// The file-system path of an absolute PIDL, into a buffer of MAX_PATH + 1 chars; false
+    /// when the item has none.
+    /// </summary>
+    [DllImport("shell32.dll", CharSet = CharSet.Unicode)]
+    internal static extern bool SHGetPathFromIDListW(byte[] pidl, StringBuilder path);
+  }
+
   /// <summary>
   /// Notifier for file system changes. This class is internal and isn't intended to be used directly.
   /// </summary>

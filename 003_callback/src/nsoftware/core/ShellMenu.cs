@@ -7,6 +7,7 @@ using System.Text;
 using callback.ZenteVan.Core;
 using callback.ZenteVan.Core.Utilities;
 using callback.ZenteVan.Core.Client;
+using RegistryValueKind = Microsoft.Win32.RegistryValueKind;
 
 namespace nsoftware.core {
 	// ***** class CShellMenu: Extended context menu support
@@ -138,8 +139,8 @@ namespace nsoftware.core {
 				foreach (string subKeyName in subKeys) {
 					callback.ZenteVan.Core.Utilities.RegistryKey key = reg.CreateSubKey(subKeyName, true);
 					try {
-						key.SetValue("", canonicalName, callback.ZenteVan.Core.Utilities.RegistryValueKind.String);
-						key.SetValue("ExplorerCommandHandler", commandGUID, callback.ZenteVan.Core.Utilities.RegistryValueKind.String);
+						key.SetValue("", canonicalName, RegistryValueKind.String);
+						key.SetValue("ExplorerCommandHandler", commandGUID, RegistryValueKind.String);
 					}
 					finally {
 						key.Close();
@@ -911,7 +912,7 @@ namespace nsoftware.core {
 			// 260 characters plus a terminator; if the item has no file-system path, the file name
 			// stays empty.
 			StringBuilder path = new StringBuilder(260 + 1);
-			if (SHGetPathFromIDListW(pidl, path)) {
+			if (CShellBase.SHGetPathFromIDListW(pidl, path)) {
 				_fileName = path.ToString();
 			}
 

@@ -243,14 +243,14 @@ namespace callback.ZenteVan.Core
             ShellMenuItemList newMenuItems;
             if (Thread.CurrentThread.GetApartmentState() == ApartmentState.STA)
             {
-                newMenuItems = ShellUtilities.ExtractNewMenu(ThrowOnError: true, UseShellCommandFallback: true);
+                newMenuItems = ShellUtilities.ExtractNewMenu(includeNewMenuItem: true, includeBitmaps: true);
             }
             else
             {
                 newMenuItems = Task.Run(async () =>
                 {
                     return await WindowsUtilities.DoModelessAsync(
-                        () => ShellUtilities.ExtractNewMenu(ThrowOnError: true, UseShellCommandFallback: true));
+                        () => ShellUtilities.ExtractNewMenu(includeNewMenuItem: true, includeBitmaps: true));
                 }).Result;
             }
             Merge(newMenuItems);

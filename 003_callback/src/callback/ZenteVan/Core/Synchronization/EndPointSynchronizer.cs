@@ -484,7 +484,7 @@ namespace callback.ZenteVan.Core.Synchronization
                 this.Log(TraceLevel.Warning, "EnumerateChildEntries has raised an error (retrying when idle): " + ex);
                 // Let's retry later.
                 this.MultiPointSynchronizer.RunWhenIdle(
-                    () => this.UpdateState(parentId, sortedEvents, options)
+                    () => this.UpdateState(parentId, sortedEvents, options), null
                 );
                 throw;
             }
@@ -1262,11 +1262,11 @@ namespace callback.ZenteVan.Core.Synchronization
                     var delta = DateTime.Now - this.MultiPointSynchronizer.LastJobCreationDate;
                     if (delta > this.Options.OrphanedEntriesMaximumLifetime && !this.StateProvider.EnumerateJobs().Any())
                     {
-                        this.Log(TraceLevel.Warning, "State event cannot be converted to sync change. Cannot determine file path for entry " + entry.Trace(verbose: true) + ". Parent id '" + entry.ParentId + "' was not found. Delta since last job creation: " + delta + ". Deleting orphaned entry.");
+                        this.Log(TraceLevel.Warning, "State event cannot be converted to sync change. Cannot determine file path for entry " + entry.Trace(true) + ". Parent id '" + entry.ParentId + "' was not found. Delta since last job creation: " + delta + ". Deleting orphaned entry.");
                         this.DeleteOrphanedEntry(entry.Id);
                     }
                     else
-                        this.Log(TraceLevel.Warning, "State event cannot be converted to sync change. Cannot determine file path for entry " + entry.Trace(verbose: true) + ". Parent id '" + entry.ParentId + "' was not found. Delta since last job creation: " + delta + ".");
+                        this.Log(TraceLevel.Warning, "State event cannot be converted to sync change. Cannot determine file path for entry " + entry.Trace(true) + ". Parent id '" + entry.ParentId + "' was not found. Delta since last job creation: " + delta + ".");
                     return null;
                 }
             }
@@ -1536,7 +1536,7 @@ namespace callback.ZenteVan.Core.Synchronization
                 // skipped.
                 if (change.FilePath.Equals(change.OldFilePath)) //identity moving happens when renaming between upper & lower letters on case insensitive systems
                 {
-                    this.Log(TraceLevel.Verbose, "Skipping identity move for change " + change.Trace(verbose: true) + ".");
+                    this.Log(TraceLevel.Verbose, "Skipping identity move for change " + change.Trace(true) + ".");
                     continue;
                 }
                 this.SinkOnChange(sink, change, move, saveEntry: true);
@@ -2014,12 +2014,12 @@ namespace callback.ZenteVan.Core.Synchronization
             // stores do not show up as changes.
             if (this.MultiPointSynchronizer.NormalizeDateTime(stateEntry.LastWriteTime) != this.MultiPointSynchronizer.NormalizeDateTime(fileSystemEntry.LastWriteTime))
             {
-                this.Log(TraceLevel.Verbose, "LastWriteTime difference state entry " + stateEntry.Trace(verbose: true) + " fs entry " + fileSystemEntry.Trace(verbose: true) + ".");
+                this.Log(TraceLevel.Verbose, "LastWriteTime difference state entry " + stateEntry.Trace(true) + " fs entry " + fileSystemEntry.Trace(true) + ".");
                 return true;
             }
             if (stateEntry.Attributes != fileSystemEntry.Attributes)
             {
-                this.Log(TraceLevel.Verbose, "Attributes difference state entry " + stateEntry.Trace(verbose: true) + " fs entry " + fileSystemEntry.Trace(verbose: true) + ".");
+                this.Log(TraceLevel.Verbose, "Attributes difference state entry " + stateEntry.Trace(true) + " fs entry " + fileSystemEntry.Trace(true) + ".");
                 return true;
             }
 
@@ -2061,17 +2061,17 @@ namespace callback.ZenteVan.Core.Synchronization
             // found is the one logged.
             if (stateEntry.Size != fileSystemEntry.Size)
             {
-                this.Log(TraceLevel.Verbose, "Size difference state entry " + stateEntry.Trace(verbose: true) + " fs entry " + fileSystemEntry.Trace(verbose: true) + ".");
+                this.Log(TraceLevel.Verbose, "Size difference state entry " + stateEntry.Trace(true) + " fs entry " + fileSystemEntry.Trace(true) + ".");
                 return true;
             }
             if (this.MultiPointSynchronizer.NormalizeDateTime(stateEntry.LastWriteTime) != this.MultiPointSynchronizer.NormalizeDateTime(fileSystemEntry.LastWriteTime))
             {
-                this.Log(TraceLevel.Verbose, "LastWriteTime difference state entry " + stateEntry.Trace(verbose: true) + " fs entry " + fileSystemEntry.Trace(verbose: true) + ".");
+                this.Log(TraceLevel.Verbose, "LastWriteTime difference state entry " + stateEntry.Trace(true) + " fs entry " + fileSystemEntry.Trace(true) + ".");
                 return true;
             }
             if (stateEntry.ContentVersion != fileSystemEntry.ContentVersion)
             {
-                this.Log(TraceLevel.Verbose, "ContentVersion difference state entry " + stateEntry.Trace(verbose: true) + " fs entry " + fileSystemEntry.Trace(verbose: true) + ".");
+                this.Log(TraceLevel.Verbose, "ContentVersion difference state entry " + stateEntry.Trace(true) + " fs entry " + fileSystemEntry.Trace(true) + ".");
                 return true;
             }
 
@@ -2199,7 +2199,7 @@ namespace callback.ZenteVan.Core.Synchronization
                 return;
             }
 
-            if (jobState == SyncJobMovingState.ReadyToApply)
+            if (jobState == SyncJobMovingState.Done)
             {
                 var remainingUnappliedChangeCount = 0;
                 var deletedPaths = new HashSet<PathSegmentList>();
@@ -2561,7 +2561,7 @@ namespace callback.ZenteVan.Core.Synchronization
                 if (!entry.IsDirectory && !this.FileSystem.HasCapability(SyncFileSystemCapability.OnDemandContent))
                 {
                     // Type A: Check if file exists in source cache folder (temp folder) if the job has only one change.
-                    var tempStateEntry = await this.MultiPointSynchronizer.ContentMover.GetDestinationEntryAsync(context, jobChange).ConfigureAwait(continueOnCapturedContext: false);
+                    var tempStateEntry = await this.MultiPointSynchronizer.ContentMover.GetDestinationEntryAsync(context, jobChange, false).ConfigureAwait(continueOnCapturedContext: false);
 
                     if (context.HasErrors || op.CancellationToken.IsCancellationRequested)
                         return context.ErrorChangeStatus;
@@ -2598,7 +2598,7 @@ namespace callback.ZenteVan.Core.Synchronization
                     // this result is rejected.
                     if (this.MultiPointSynchronizer.ContentMover.IsTemporaryFile(entry.FileName))
                     {
-                        this.Log(TraceLevel.Error, this.FileSystem.GetType().FullName + " ISyncFileSystemWrite implementation for UpdateEntry method is invalid as it doesn't report error and returns a StateSyncEntry with a temp name: " + entry.Trace(verbose: true));
+                        this.Log(TraceLevel.Error, this.FileSystem.GetType().FullName + " ISyncFileSystemWrite implementation for UpdateEntry method is invalid as it doesn't report error and returns a StateSyncEntry with a temp name: " + entry.Trace(true));
                         return ApplyChangeStatus.Failure;
                     }
                 }
@@ -2620,7 +2620,7 @@ namespace callback.ZenteVan.Core.Synchronization
                     }
                     if (this.MultiPointSynchronizer.ContentMover.IsTemporaryFile(entry.FileName))
                     {
-                        this.Log(TraceLevel.Error, this.FileSystem.GetType().FullName + " ISyncFileSystemWriteAsync implementation for UpdateEntryAsync method is invalid as it doesn't report error and returns a StateSyncEntry with a temp name: " + entry.Trace(verbose: true));
+                        this.Log(TraceLevel.Error, this.FileSystem.GetType().FullName + " ISyncFileSystemWriteAsync implementation for UpdateEntryAsync method is invalid as it doesn't report error and returns a StateSyncEntry with a temp name: " + entry.Trace(true));
                         return ApplyChangeStatus.Failure;
                     }
                 }
@@ -2819,7 +2819,7 @@ namespace callback.ZenteVan.Core.Synchronization
             // Identity updating is sometimes useful for case insensitive filesystems (rename x -> X)
             if (existingEntry != null && existingEntry.Id != entry.Id)
             {
-                this.Log(TraceLevel.Warning, "Moving entry " + entry.Trace(verbose: true) + " is conflicting with existing state entry " + existingEntry.Trace(verbose: true) + ". Retrying.");
+                this.Log(TraceLevel.Warning, "Moving entry " + entry.Trace(true) + " is conflicting with existing state entry " + existingEntry.Trace(true) + ". Retrying.");
                 return ApplyChangeStatus.Retry;
             }
 
@@ -2829,7 +2829,7 @@ namespace callback.ZenteVan.Core.Synchronization
                 // Identity updating is sometimes useful for case insensitive filesystems (rename x -> X)
                 if (existingEntry != null && existingEntry.Id != entry.Id)
                 {
-                    this.Log(TraceLevel.Warning, "Moving entry " + entry.Trace(verbose: true) + " is conflicting with existing state entry " + existingEntry.Trace(verbose: true) + ". Retrying.");
+                    this.Log(TraceLevel.Warning, "Moving entry " + entry.Trace(true) + " is conflicting with existing state entry " + existingEntry.Trace(true) + ". Retrying.");
                     return ApplyChangeStatus.Retry;
                 }
 
@@ -2917,7 +2917,7 @@ namespace callback.ZenteVan.Core.Synchronization
             {
                 // A unique constraint violation from the state store becomes a synchronization
                 // error that names the entry that clashed.
-                throw new SynchronizationException("SYN0029: Enty " + entry.Trace(verbose: true) + " cannot be saved as it's conflicting with another existing one.", ex);
+                throw new SynchronizationException("SYN0029: Enty " + entry.Trace(true) + " cannot be saved as it's conflicting with another existing one.", ex);
             }
         }
 

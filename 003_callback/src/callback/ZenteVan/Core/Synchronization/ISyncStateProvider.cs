@@ -41,7 +41,7 @@ namespace callback.ZenteVan.Core.Synchronization
         /// <summary>
         /// A null status deletes without filtering on status.
         /// </summary>
-        void DeleteChanges(long changeId, ChangeStatus? status);
+        void DeleteChanges(long changeId, ChangeStatus? status = null);
 
         IEnumerable<StateSyncJobChange> EnumerateJobChanges(Guid jobId);
         void SaveJobChange(StateSyncJobChange change);
@@ -57,7 +57,7 @@ namespace callback.ZenteVan.Core.Synchronization
         /// <summary>
         /// A null status returns downloads of every status for the change.
         /// </summary>
-        IEnumerable<StateSyncDownload> EnumerateDownloads(long changeId, DownloadStatus? status);
+        IEnumerable<StateSyncDownload> EnumerateDownloads(long changeId, DownloadStatus? status = null);
         void SaveDownload(StateSyncDownload download);
         void DeleteDownloads(long changeId);
     }

@@ -300,7 +300,7 @@ namespace callback.ZenteVan.Core.Synchronization
             }
             if (Options.FilterBySyncEntryAttributes && IsFilteredByAttributes(e))
             {
-                Log(TraceLevel.Verbose, "Event " + e + " was filtered by SyncEntryAttributes (" + e.Attributes.ToFullString() + ").");
+                Log(TraceLevel.Verbose, "Event " + e + " was filtered by SyncEntryAttributes (" + e.Attributes.ToString() + ").");
                 return false;
             }
             SendEvent(e);
@@ -1301,7 +1301,7 @@ namespace callback.ZenteVan.Core.Synchronization
                     }
                     if (options.Count > 0)
                     {
-                        await input.CopyToAsync(fs, options.CancellationToken, options.Count).ConfigureAwait(false);
+                        input.CopyTo(fs, options.Count);
                         return;
                     }
                 }
@@ -1340,7 +1340,7 @@ namespace callback.ZenteVan.Core.Synchronization
                     }
                     if (options.Count > 0)
                     {
-                        await fs.CopyToAsync(output, options.CancellationToken, options.Count).ConfigureAwait(false);
+                        fs.CopyTo(output, options.Count);
                         return;
                     }
                 }

@@ -600,7 +600,7 @@ namespace callback.ZenteVan.Core.Synchronization
 			EndPointSynchronizer[] endPoints = EndPoints.ToArray();
 			foreach (EndPointSynchronizer ep in endPoints)
 			{
-				foreach (StateEntry stateEntry in ep.EnumerateStateEntries())
+				foreach (StateEntry stateEntry in ep.EnumerateStateEntries(null))
 				{
 					// Entries without a relative path cannot be matched across end points and are
 					// deleted below.
@@ -658,7 +658,7 @@ namespace callback.ZenteVan.Core.Synchronization
 							}
 							else
 							{
-								StateSyncChange? change = source.Synchronizer.AddSyncChange(SyncFileSystemEventType.Created, source.Entry, fullFilePath: fullFilePath);
+								StateSyncChange? change = source.Synchronizer.AddSyncChange(SyncFileSystemEventType.Created, source.Entry, filePath: fullFilePath);
 								if (change != null)
 									Log(TraceLevel.Warning, "Added Created sync change for missing entry path '" + kv.Key + "' in endpoint '" + ep + "' from source endpoint '" + source.Synchronizer + "'.", nameof(SynchronizeStates));
 							}
@@ -1183,7 +1183,7 @@ namespace callback.ZenteVan.Core.Synchronization
 				Conversions.EqualsIgnoreCase(c.FilePath, parent.FullPath));
 			if (change == null)
 			{
-				change = jobChange.SourceSynchronizer.AddSyncChange(SyncFileSystemEventType.Created, source.Entry, fullFilePath: parent.FullPath);
+				change = jobChange.SourceSynchronizer.AddSyncChange(SyncFileSystemEventType.Created, source.Entry, filePath: parent.FullPath);
 				if (change == null)
 				{
 					Log(TraceLevel.Warning, "Cannot create a change for path '" + parent + "' into source synchronizer '" + jobChange.SourceSynchronizer + "'.", nameof(EnsureParentCreationJob));

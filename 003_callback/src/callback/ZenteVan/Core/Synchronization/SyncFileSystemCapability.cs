@@ -8,6 +8,9 @@ namespace callback.ZenteVan.Core.Synchronization
         AllChildrenEnumeration, // Can enumerate entries with EnumerationLevel.AllChildren
         GetPartialContent,
         SetPartialContent,
-        OnDemandContent
+        OnDemandContent,
+        Read,
+        Events,
+        DirectContentAccess
     }
 }

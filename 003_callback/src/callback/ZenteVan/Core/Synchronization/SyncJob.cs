@@ -38,7 +38,7 @@ namespace callback.ZenteVan.Core.Synchronization
                     throw new SynchronizationException("SYN0011: Job Change " + jobChange.Trace(true) + " EventEndPointIdentifier cannot be the same as job EndPointIdentifier.");
                 }
 
-                if (jobChange.Change.Status == SyncChangeStatus.New) throw new SynchronizationException("SYN0003: Implementation of ISyncStateProvider returns New changes when requesting Started ones.");
+                if (jobChange.Change.Status == ChangeStatus.New) throw new SynchronizationException("SYN0003: Implementation of ISyncStateProvider returns New changes when requesting Started ones.");
                 
                 // Removes earlier kept changes for the entry from both lists, only of the given
                 // type, or of every type when the filter is null. The return value is always

@@ -10,5 +10,6 @@ namespace callback.ZenteVan.Core.Synchronization
         Downloaded,
         Uploading,
         Uploaded,
+        Failed,
     }
 }

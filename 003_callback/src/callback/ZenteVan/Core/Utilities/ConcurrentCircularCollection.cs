@@ -254,7 +254,7 @@ namespace callback.ZenteVan.Core.Utilities {
 			}
 		}
 
-		private IEnumerable<T> ReverseEnumerate()
+		public IEnumerable<T> ReverseEnumerate()
 		{
 			// Reverse order starts with the newest item just before _index, then wraps back
 			// through the older tail.

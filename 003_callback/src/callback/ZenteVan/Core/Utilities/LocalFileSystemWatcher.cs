@@ -247,7 +247,7 @@ namespace callback.ZenteVan.Core.Utilities {
         private bool _disposedValue;
 
         private Timer _synthetizeTimer;
-        private CircularCollection<SyntheticLocalFileSystemWatcherEventArgs> _synthetizeCircularBuffer;
+        private ConcurrentCircularCollection<SyntheticLocalFileSystemWatcherEventArgs> _synthetizeCircularBuffer;
 
         #endregion
 
@@ -372,7 +372,7 @@ namespace callback.ZenteVan.Core.Utilities {
             }
 
             if (SynthetizeOptions != LocalFileSystemWatcherSynthetizeOptions.None) {
-                _synthetizeCircularBuffer = new CircularCollection<SyntheticLocalFileSystemWatcherEventArgs>(SynthetizeCircularBufferSize);
+                _synthetizeCircularBuffer = new ConcurrentCircularCollection<SyntheticLocalFileSystemWatcherEventArgs>(SynthetizeCircularBufferSize);
                 _synthetizeTimer = new Timer(s => SendPreviewedEvents());
             }
 
