@@ -27,9 +27,9 @@ public class ShellMenuService : IDisposable
         this._tokenService = tokenService;
         this._logContextFactory = logContextFactory;
 
-        // notifyCurrentValue makes the menu match the current mount state at once, not only after
+        // pushCurrentValueOnSubscribe makes the menu match the current mount state at once, not only after
         // the next change.
-        drive.ObservePropertyChanged(x => x.IsMounted, notifyCurrentValue: true).Subscribe(x =>
+        drive.ObservePropertyChanged(x => x.IsMounted, pushCurrentValueOnSubscribe: true).Subscribe(x =>
         {
             if (x)
                 _shellMenu.Activate();

@@ -1,0 +1,27 @@
+using callback.OBSARIOConnect;
+using callback.ZenteVan;
+
+namespace DriveV4.Tests;
+
+/// <summary>
+/// The runtime licence checks stay in force: the placeholder keys the project ships are refused,
+/// so the shell menu, overlay icons, notify, shell folder and the driver can't start here.
+/// </summary>
+public class LicenceGateTests
+{
+    [Fact]
+    public void ThePlaceholderRuntimeKeysAreRefused()
+    {
+        // The keys 004's ShellMenuService and the setup program construct them with.
+        Assert.Throws<ZenteVanException>(() => new ShellMenu("YOUR_ZENTEVAN_RUNTIME_LICENSE"));
+        Assert.Throws<ZenteVanException>(() => new ShellOverlays("YOUR_OBSARIO_SHELL_RUNTIME_LICENSE"));
+        Assert.Throws<ZenteVanException>(() => new ShellNotify("YOUR_ZENTEVAN_RUNTIME_LICENSE"));
+        Assert.Throws<ZenteVanException>(() => new ShellFolder("YOUR_ZENTEVAN_RUNTIME_LICENSE"));
+        Assert.Throws<OBSARIOConnectException>(() => new OBSARIO("YOUR_OBSARIO_CONNECT_RUNTIME_LICENSE"));
+
+        // Without a key, the component comes up but refuses to act.
+        using var menu = new ShellMenu();
+        Assert.Throws<ZenteVanException>(() => menu.Install());
+        Assert.Throws<ZenteVanException>(() => menu.Activate());
+    }
+}
