@@ -125,5 +125,17 @@ public class SignInTests
         var (newer, newerInfo) = await UpdateService.CheckUpdateAsync(api, new Version(0, 9, 0));
         Assert.Equal(UpdateCheckResult.DetectedNewerVersion, newer);
         Assert.Equal(new Version(1, 0, 0), newerInfo.Version);
+
+        // Below the minimum version the update is forced (App stops if it is declined).
+        var version = app.Server.Version;
+        app.Server.Version = version with { MinimumVersion = "0.9.5" };
+        try
+        {
+            Assert.Equal(UpdateCheckResult.Force, (await UpdateService.CheckUpdateAsync(api, new Version(0, 9, 0))).Item1);
+        }
+        finally
+        {
+            app.Server.Version = version;
+        }
     }
 }
