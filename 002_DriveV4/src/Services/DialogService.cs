@@ -11,10 +11,21 @@ namespace DriveV4.Services;
 public class DialogService
 {
     IAsyncPublisher<DialogMessageBase> dm;
-    public DialogService(IAsyncPublisher<DialogMessageBase> publisher)
+    IAsyncPublisher<SimpleDialogMessage> splash;
+    public DialogService(IAsyncPublisher<DialogMessageBase> publisher, IAsyncPublisher<SimpleDialogMessage> splashPublisher)
     {
         dm = publisher;
+        splash = splashPublisher;
     }
+
+    /// <summary>
+    /// Set by SplashPage while it lives: simple dialogs then go to its subscriber, the others stay
+    /// with ShellView.
+    /// </summary>
+    public bool IsSplashShown { get; set; }
+
+    private ValueTask PublishSimpleAsync(SimpleDialogMessage dialogMessage)
+        => IsSplashShown ? splash.PublishAsync(dialogMessage) : dm.PublishAsync(dialogMessage);
 
     public async Task<bool> ShowDialogAsync(string title, string message, string primaryButtonText)
     {
@@ -25,7 +36,7 @@ public class DialogService
             PrimaryButtonText = primaryButtonText
         };
         
-        await dm.PublishAsync(dialogMessage);
+        await PublishSimpleAsync(dialogMessage);
 
         // Any result other than the primary button, including closing the dialog, counts as
         // declined.
@@ -49,7 +60,7 @@ public class DialogService
             DefaultButton = defaultButton
         };
         
-        await dm.PublishAsync(dialogMessage);
+        await PublishSimpleAsync(dialogMessage);
         
         return dialogMessage.Result == ContentDialogResult.Primary;
     }
