@@ -259,8 +259,12 @@ public partial class App : Application
     if (applicationState.IsHealth)
     {
       // The update check runs only when the server is healthy. Only a declined forced update
-      // (Unable) stops startup.
-      if ((await CheckUpdateAsync(applicationState, userConfigService)) == UpdateAnswer.ForceButCancel)
+      // (ForceButCancel) stops startup. Its dialogs show on the splash.
+      var dialogService = GetService<DialogService>();
+      dialogService.IsSplashShown = true;
+      var updateAnswer = await CheckUpdateAsync(applicationState, userConfigService);
+      dialogService.IsSplashShown = false;
+      if (updateAnswer == UpdateAnswer.ForceButCancel)
       {
         splashWindow.Close();
         splashWindow.Dispose();
@@ -492,6 +496,8 @@ public partial class App : Application
   /// </returns>
   private (bool, bool) ShowWindowForDialog()
   {
+    // The splash, already in front, is the owner of the dialogs during start.
+    if (GetService<DialogService>().IsSplashShown) return (false, false);
     // The window is created lazily if a dialog is needed before it exists.
     if (Window == null) InitializeWindow();
     var hidden = !Window!.Visible;

@@ -19,8 +19,8 @@ public class DialogService
     }
 
     /// <summary>
-    /// Set by SplashPage while it lives: simple dialogs then go to its subscriber, the others stay
-    /// with ShellView.
+    /// Set by App while the start-up update check runs under the splash: simple dialogs then go to
+    /// SplashPage's subscriber, the others stay with ShellView.
     /// </summary>
     public bool IsSplashShown { get; set; }
 

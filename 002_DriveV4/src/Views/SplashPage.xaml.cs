@@ -15,7 +15,6 @@ public sealed partial class SplashPage : Page, IDisposable
     public SplashPageViewModel ViewModel { get; } = App.GetService<SplashPageViewModel>();
     private readonly IAsyncSubscriber<SimpleDialogMessage> _subscriber = App.GetService<IAsyncSubscriber<SimpleDialogMessage>>();
     private readonly IDisposable _subscription;
-    private readonly DialogService _dialogService = App.GetService<DialogService>();
 
     public SplashPage()
     {
@@ -39,14 +38,12 @@ public sealed partial class SplashPage : Page, IDisposable
             // the dialog until the user picks a button.
             x.Result = await dialog.ShowAsync();
         });
-        _dialogService.IsSplashShown = true;
     }
 
     public void Dispose()
     {
         // Unsubscribe first so no new dialog request reaches a page whose view model is already
         // disposed.
-        _dialogService.IsSplashShown = false;
         _subscription.Dispose();
         ViewModel.Dispose();
     }

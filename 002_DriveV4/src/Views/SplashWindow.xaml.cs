@@ -17,9 +17,6 @@ public sealed partial class SplashWindow : Window, IDisposable
         WindowHelper.SetWindowSysMenu(this);
         // Centers the window at a fixed 450 by 250 size.
         WindowHelper.MoveCenter(this, 450, 250);
-        // Start-up dialogs show on the splash page, so the main window that ShowWindowForDialog
-        // brings forward must not cover it.
-        if (AppWindow.Presenter is Microsoft.UI.Windowing.OverlappedPresenter presenter) presenter.IsAlwaysOnTop = true;
     }
 
     public void Dispose()
