@@ -261,9 +261,9 @@ public partial class App : Application
       // The update check runs only when the server is healthy. Only a declined forced update
       // (ForceButCancel) stops startup. Its dialogs show on the splash.
       var dialogService = GetService<DialogService>();
-      dialogService.IsSplashShown = true;
+      dialogService.DialogsOnSplash = true;
       var updateAnswer = await CheckUpdateAsync(applicationState, userConfigService);
-      dialogService.IsSplashShown = false;
+      dialogService.DialogsOnSplash = false;
       if (updateAnswer == UpdateAnswer.ForceButCancel)
       {
         splashWindow.Close();
@@ -497,7 +497,7 @@ public partial class App : Application
   private (bool, bool) ShowWindowForDialog()
   {
     // The splash, already in front, is the owner of the dialogs during start.
-    if (GetService<DialogService>().IsSplashShown) return (false, false);
+    if (GetService<DialogService>().DialogsOnSplash) return (false, false);
     // The window is created lazily if a dialog is needed before it exists.
     if (Window == null) InitializeWindow();
     var hidden = !Window!.Visible;

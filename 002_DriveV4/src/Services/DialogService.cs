@@ -22,10 +22,10 @@ public class DialogService
     /// Set by App while the start-up update check runs under the splash: simple dialogs then go to
     /// SplashPage's subscriber, the others stay with ShellView.
     /// </summary>
-    public bool IsSplashShown { get; set; }
+    public bool DialogsOnSplash { get; set; }
 
     private ValueTask PublishSimpleAsync(SimpleDialogMessage dialogMessage)
-        => IsSplashShown ? splash.PublishAsync(dialogMessage) : dm.PublishAsync(dialogMessage);
+        => DialogsOnSplash ? splash.PublishAsync(dialogMessage) : dm.PublishAsync(dialogMessage);
 
     public async Task<bool> ShowDialogAsync(string title, string message, string primaryButtonText)
     {
