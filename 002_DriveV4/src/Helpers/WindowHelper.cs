@@ -16,9 +16,15 @@ public static class WindowHelper
 
     /// <summary>
     /// Shows the window (restoring it when minimized or hidden) and brings it to the front.
+    /// Callable from any thread (a toast click arrives on a background thread): the call moves to the window's.
     /// </summary>
     public static void ShowWindow(Window window)
     {
+        if (!window.DispatcherQueue.HasThreadAccess)
+        {
+            window.DispatcherQueue.TryEnqueue(() => ShowWindow(window));
+            return;
+        }
         var hwnd = WindowNative.GetWindowHandle(window);
         window.AppWindow.Show();
         NativeShowWindow(hwnd, SW_RESTORE);

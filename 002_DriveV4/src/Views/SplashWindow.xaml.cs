@@ -17,6 +17,9 @@ public sealed partial class SplashWindow : Window, IDisposable
         WindowHelper.SetWindowSysMenu(this);
         // Centers the window at a fixed 450 by 250 size.
         WindowHelper.MoveCenter(this, 450, 250);
+        // The start-up update dialogs show on the splash page, so the main window that
+        // InitializeNotification shows must not cover it while the splash lives.
+        if (AppWindow.Presenter is Microsoft.UI.Windowing.OverlappedPresenter presenter) presenter.IsAlwaysOnTop = true;
     }
 
     public void Dispose()
