@@ -24,4 +24,16 @@ public class LicenceGateTests
         Assert.Throws<ZenteVanException>(() => menu.Install());
         Assert.Throws<ZenteVanException>(() => menu.Activate());
     }
+
+    [Fact]
+    public void TheMenuAndOverlayServersStartTheirOwnIpcPath()
+    {
+        // Behind the gate (Activate's caller has no proxy here): each server's own Start, which
+        // attaches its IPC handlers, asks for the proxy and refuses with SHB0020, not the shell
+        // folder path's SHB0055.
+        var overlays = Record.Exception(() => new callback.ZenteVan.Core.OverlayIconsServer().Start(new callback.ZenteVan.Core.OverlayIconsConfiguration()));
+        var menu = Record.Exception(() => new callback.ZenteVan.Core.ExplorerCommandServer().Start(new callback.ZenteVan.Core.ExplorerCommandConfiguration()));
+        Assert.StartsWith("SHB0020", overlays?.Message);
+        Assert.StartsWith("SHB0020", menu?.Message);
+    }
 }

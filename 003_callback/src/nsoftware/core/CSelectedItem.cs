@@ -49,6 +49,13 @@ namespace nsoftware.core {
 			Initialize();
 			return _pidl;
 		}
+
+		/// <summary>
+		/// The file-system path of an absolute PIDL (CShellBase's import), under the name the items call.
+		/// </summary>
+		protected static bool SHGetPathFromIDListW(byte[] pidl, System.Text.StringBuilder path) {
+			return CShellBase.SHGetPathFromIDListW(pidl, path);
+		}
 	}
 
 	/// <summary>

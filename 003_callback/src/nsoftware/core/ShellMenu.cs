@@ -912,7 +912,7 @@ namespace nsoftware.core {
 			// 260 characters plus a terminator; if the item has no file-system path, the file name
 			// stays empty.
 			StringBuilder path = new StringBuilder(260 + 1);
-			if (CShellBase.SHGetPathFromIDListW(pidl, path)) {
+			if (SHGetPathFromIDListW(pidl, path)) {
 				_fileName = path.ToString();
 			}
 

@@ -56,7 +56,7 @@ namespace callback.ZenteVan.Core
 
         public virtual void Start(ExplorerCommandConfiguration configuration)
         {
-            base.Start(configuration);
+            Start((ShellFolderConfiguration)configuration);
         }
 
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]

@@ -51,7 +51,7 @@ namespace callback.ZenteVan.Core
 
         public virtual void Start(OverlayIconsConfiguration configuration)
         {
-            base.Start(configuration);
+            Start((ShellFolderConfiguration)configuration);
         }
 
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]

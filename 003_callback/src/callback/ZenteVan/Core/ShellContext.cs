@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Threading.Tasks;
 using callback.ZenteVan.Core.Ipc;
@@ -16,8 +15,6 @@ namespace callback.ZenteVan.Core
     {
         [ThreadStatic]
         private static ShellContext _current;
-
-        private static readonly ConcurrentDictionary<int, FileDialogEventArgs> _lastFileDialogEventArgs = new();
 
         private readonly long _contextCookie;
         private readonly int _clientProcessId;
@@ -60,14 +57,11 @@ namespace callback.ZenteVan.Core
         }
 
         /// <summary>
-        /// Keeps the file dialog event being handled for a client process; null forgets it.
+        /// Called with the file dialog event being handled for a client process, and with null once
+        /// the dialog closes. Nothing in this library reads them back, so nothing is kept.
         /// </summary>
         internal static void SetLastFileDialogEventArgs(int processId, FileDialogEventArgs args)
         {
-            if (args == null)
-                _lastFileDialogEventArgs.TryRemove(processId, out _);
-            else
-                _lastFileDialogEventArgs[processId] = args;
         }
 
         /// <summary>

@@ -537,7 +537,7 @@ namespace callback.ZenteVan.Core.Ipc
 
         /// <summary>
         /// Registers the proxy's overlay icon handlers (per machine, as Explorer reads them) under
-        /// the identifiers iconSetName1, iconSetName2...
+        /// the identifiers iconSetName0, iconSetName1... (numbered from 0, as the setup program expects)
         /// </summary>
         public void InstallOverlayIcons(string rtk, string iconSetName, string ipcFormat, string serverStartCommandLine,
             string serverStartOperation, string serverStartArguments, string serverStartWorkingDirectory,
@@ -550,11 +550,11 @@ namespace callback.ZenteVan.Core.Ipc
             for (int i = 0; i < ids.Count; i++)
             {
                 var clsid = ids[i].ToString("B").ToUpperInvariant();
-                using (RegisterClass(root, clsid, iconSetName + (i + 1)))
+                using (RegisterClass(root, clsid, iconSetName + i))
                 {
                 }
 
-                using (var identifier = root.CreateSubKey(OverlayIdentifiersKeyName + @"\" + iconSetName + (i + 1)))
+                using (var identifier = root.CreateSubKey(OverlayIdentifiersKeyName + @"\" + iconSetName + i))
                     identifier.SetValue(null, clsid);
             }
 

@@ -300,7 +300,7 @@ namespace callback.ZenteVan.Core.Synchronization
             }
             if (Options.FilterBySyncEntryAttributes && IsFilteredByAttributes(e))
             {
-                Log(TraceLevel.Verbose, "Event " + e + " was filtered by SyncEntryAttributes (" + e.Attributes.ToString() + ").");
+                Log(TraceLevel.Verbose, "Event " + e + " was filtered by SyncEntryAttributes (" + e.Attributes.ToFullString() + ").");
                 return false;
             }
             SendEvent(e);
@@ -1301,7 +1301,7 @@ namespace callback.ZenteVan.Core.Synchronization
                     }
                     if (options.Count > 0)
                     {
-                        input.CopyTo(fs, options.Count);
+                        await input.CopyToAsync(fs, options.CancellationToken, options.Count).ConfigureAwait(false);
                         return;
                     }
                 }
@@ -1340,7 +1340,7 @@ namespace callback.ZenteVan.Core.Synchronization
                     }
                     if (options.Count > 0)
                     {
-                        fs.CopyTo(output, options.Count);
+                        await fs.CopyToAsync(output, options.CancellationToken, options.Count).ConfigureAwait(false);
                         return;
                     }
                 }

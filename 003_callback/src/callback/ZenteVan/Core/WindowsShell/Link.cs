@@ -10,8 +10,6 @@ namespace callback.ZenteVan.Core.WindowsShell
     /// </summary>
     public class Link
     {
-        private readonly object _nativeObject;
-
         /// <summary>
         /// The ShellLink coclass (CLSID_ShellLink).
         /// </summary>
@@ -22,10 +20,10 @@ namespace callback.ZenteVan.Core.WindowsShell
         }
 
         /// <summary>Initializes a new instance of the <see cref="Link"/> class.</summary>
-        /// <param name="nativeObject">The native link object to wrap; a new empty link when null.</param>
+        /// <param name="nativeObject">The native link object (FolderShortcut hands its own); nothing
+        /// in this library reads it back, so it is not kept.</param>
         public Link(object nativeObject = null)
         {
-            _nativeObject = nativeObject ?? new ShellLinkClass();
         }
 
         /// <summary>Loads a shortcut from the given path.</summary>
@@ -42,7 +40,7 @@ namespace callback.ZenteVan.Core.WindowsShell
             if (file.Load(path, STGM.STGM_DIRECT).ThrowOnError(throwOnError) != 0)
                 return null;
 
-            return new Link(file);
+            return new Link();
         }
     }
 }
