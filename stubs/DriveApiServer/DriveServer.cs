@@ -11,7 +11,7 @@ namespace DriveApiServer;
 
 public class DriveServer
 {
-    const int Failed = -1, Success = 0, Conflict = 1, Denied = 2, LimitOver = 3;
+    const int Failed = -1, Success = 0, Conflict = 1, Denied = 2, LimitOver = 3, AlreadyProtected = 1;
     const string ApiKeyHeader = "X-V4-Api-Token", DeviceHeader = "X-Device-Token";
 
     readonly object _gate = new();
@@ -88,11 +88,6 @@ public class DriveServer
             node.ChangedBy = null;
             Place(node, parentId is Guid p ? _nodes[p] : null, name);
         }
-    }
-
-    public void DeleteNode(Node node)
-    {
-        lock (_gate) Remove(node);
     }
 
     public void SetContent(Node node, byte[] content)
@@ -678,7 +673,7 @@ public class DriveServer
     {
         var node = Get(user.Domain, request.NodeId);
         if (node is null || !CanEdit(node)) return new { status = Failed, targetNode = request };
-        if (protect && node.FileProtected is not null) return new { status = 1, targetNode = node.Copy() };
+        if (protect && node.FileProtected is not null) return new { status = AlreadyProtected, targetNode = node.Copy() };
         if (!protect && LockedFor(node, user) && !node.AdminPermission) return new { status = Failed, targetNode = node.Copy() };
         node.FileProtected = protect ? new Protection(user.Id, user.LoginId) : null;
         Touch(node, $"{user.Id}/{request.DriveId}");

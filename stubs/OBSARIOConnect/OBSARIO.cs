@@ -5,14 +5,10 @@ namespace callback.OBSARIOConnect;
 
 public enum OBSARIOSerializeEvents
 {
-    seOnCallingThreads,
     seOnOneWorkerThread,
 }
 
-public class OBSARIOConnectException(int code, string message) : Exception(message)
-{
-    public int Code { get; } = code;
-}
+public class OBSARIOConnectException(string message) : Exception(message);
 
 public class OBSARIOMountingPoints
 {
@@ -23,7 +19,7 @@ public class OBSARIO : IDisposable
 {
     public OBSARIO(string runtimeLicense)
     {
-        throw new OBSARIOConnectException(813, "The runtime license is not valid.");
+        throw new OBSARIOConnectException("The runtime license is not valid.");
     }
 
     public event EventHandler<OBSARIOMountEventArgs>? OnMount;
@@ -59,7 +55,7 @@ public class OBSARIO : IDisposable
     public bool SerializeAccess { get; set; }
     public OBSARIOSerializeEvents SerializeEvents { get; set; }
 
-    private static OBSARIOConnectException NoDriver() => new(1, "The file-system driver is not on this machine.");
+    private static OBSARIOConnectException NoDriver() => new("The file-system driver is not on this machine.");
 
     public string Config(string configurationString) => throw NoDriver();
     public int GetDriverStatus(string productGuid, int module) => throw NoDriver();

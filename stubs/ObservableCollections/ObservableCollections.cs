@@ -30,8 +30,6 @@ public class ObservableList<T> : IList<T>, IReadOnlyList<T>, IObservableCollecti
 
     public ObservableList() => _list = [];
 
-    public ObservableList(IEnumerable<T> collection) => _list = [.. collection];
-
     public object SyncRoot { get; } = new();
 
     public event NotifyCollectionChangedEventHandler<T>? CollectionChanged;
@@ -126,7 +124,7 @@ public class ObservableList<T> : IList<T>, IReadOnlyList<T>, IObservableCollecti
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 }
 
-public class ObservableDictionary<TKey, TValue> : IDictionary<TKey, TValue>, IReadOnlyDictionary<TKey, TValue>, IObservableCollection<KeyValuePair<TKey, TValue>>
+public class ObservableDictionary<TKey, TValue> : IReadOnlyDictionary<TKey, TValue>, IObservableCollection<KeyValuePair<TKey, TValue>>
     where TKey : notnull
 {
     private readonly Dictionary<TKey, TValue> _dictionary = [];
@@ -136,8 +134,6 @@ public class ObservableDictionary<TKey, TValue> : IDictionary<TKey, TValue>, IRe
     public event NotifyCollectionChangedEventHandler<KeyValuePair<TKey, TValue>>? CollectionChanged;
 
     public int Count { get { lock (SyncRoot) return _dictionary.Count; } }
-
-    public bool IsReadOnly => false;
 
     public TValue this[TKey key]
     {
@@ -159,13 +155,9 @@ public class ObservableDictionary<TKey, TValue> : IDictionary<TKey, TValue>, IRe
         }
     }
 
-    public ICollection<TKey> Keys { get { lock (SyncRoot) return [.. _dictionary.Keys]; } }
+    public IEnumerable<TKey> Keys { get { lock (SyncRoot) return [.. _dictionary.Keys]; } }
 
-    public ICollection<TValue> Values { get { lock (SyncRoot) return [.. _dictionary.Values]; } }
-
-    IEnumerable<TKey> IReadOnlyDictionary<TKey, TValue>.Keys => Keys;
-
-    IEnumerable<TValue> IReadOnlyDictionary<TKey, TValue>.Values => Values;
+    public IEnumerable<TValue> Values { get { lock (SyncRoot) return [.. _dictionary.Values]; } }
 
     public void Add(TKey key, TValue value)
     {
@@ -186,22 +178,15 @@ public class ObservableDictionary<TKey, TValue> : IDictionary<TKey, TValue>, IRe
         }
     }
 
-    public bool Remove(TKey key)
-    {
-        lock (SyncRoot)
-        {
-            if (!_dictionary.Remove(key, out var old)) return false;
-            CollectionChanged?.Invoke(new(NotifyCollectionChangedAction.Remove, OldItem: new(key, old)));
-            return true;
-        }
-    }
+    public bool Remove(TKey key) => Remove(key, out _);
 
-    public void Clear()
+    public bool Remove(TKey key, out TValue value)
     {
         lock (SyncRoot)
         {
-            _dictionary.Clear();
-            CollectionChanged?.Invoke(new(NotifyCollectionChangedAction.Reset));
+            if (!_dictionary.Remove(key, out value!)) return false;
+            CollectionChanged?.Invoke(new(NotifyCollectionChangedAction.Remove, OldItem: new(key, value)));
+            return true;
         }
     }
 
@@ -210,12 +195,6 @@ public class ObservableDictionary<TKey, TValue> : IDictionary<TKey, TValue>, IRe
     public bool TryGetValue(TKey key, out TValue value) { lock (SyncRoot) return _dictionary.TryGetValue(key, out value!); }
 
     public void Add(KeyValuePair<TKey, TValue> item) => Add(item.Key, item.Value);
-
-    public bool Contains(KeyValuePair<TKey, TValue> item) { lock (SyncRoot) return ((ICollection<KeyValuePair<TKey, TValue>>)_dictionary).Contains(item); }
-
-    public void CopyTo(KeyValuePair<TKey, TValue>[] array, int arrayIndex) { lock (SyncRoot) ((ICollection<KeyValuePair<TKey, TValue>>)_dictionary).CopyTo(array, arrayIndex); }
-
-    public bool Remove(KeyValuePair<TKey, TValue> item) => Contains(item) && Remove(item.Key);
 
     public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator()
     {

@@ -1,5 +1,6 @@
 using System.IO.Compression;
 using System.Net;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.Json;
@@ -57,7 +58,8 @@ public class CoreJobsTests
         app.Server.MaxLogBytes = 1;
         try
         {
-            await Assert.ThrowsAnyAsync<Exception>(() => service.SendLogAsync(report, archiveStream));
+            var refused = await Assert.ThrowsAsync<Exception>(() => service.SendLogAsync(report, archiveStream));
+            Assert.StartsWith("Upload failed", refused.Message);
         }
         finally
         {
@@ -67,7 +69,7 @@ public class CoreJobsTests
     }
 
     [Fact]
-    public async Task PurgeRemovesOldContentsButKeepsUnsentOnes()
+    public async Task PurgeAndTrimRemoveOldContentsButKeepUnsentOnes()
     {
         using var app = await TestApp.CreateAsync();
         var shared = app.Server.AddNode(app.User.Domain, null, "Shared");
@@ -102,20 +104,58 @@ public class CoreJobsTests
 
         Assert.False(File.Exists(contents.CreateCacheFilePath(synced.NodeId)));
         Assert.True(File.Exists(contents.CreateCacheFilePath(edited.NodeId)));
+
+        // App's MaxCacheSize step: the oldest contents go until the cache is under the cap; the
+        // unsent file, older still, stays.
+        var (older, newer) = (Guid.NewGuid(), Guid.NewGuid());
+        contents.WriteFileContents(older, new byte[100], 0);
+        contents.WriteFileContents(newer, new byte[100], 0);
+        var daysAgo = 3;
+        foreach (var id in new[] { edited.NodeId, older, newer })
+        {
+            Directory.SetCreationTimeUtc(Path.GetDirectoryName(contents.CreateCacheFilePath(id))!, DateTime.UtcNow.AddDays(-daysAgo--));
+        }
+        await contents.TrimAsync(150, unsent);
+        Assert.False(File.Exists(contents.CreateCacheFilePath(older)));
+        Assert.True(File.Exists(contents.CreateCacheFilePath(newer)));
+        Assert.True(File.Exists(contents.CreateCacheFilePath(edited.NodeId)));
     }
 
     [Fact]
-    public async Task TheConfiguredProxyIsUsed()
+    public async Task TheConfiguredProxyCarriesTheApiRequestsWithItsCredentials()
     {
         using var app = await TestApp.CreateAsync();
-        var proxyService = app.Get<IProxyService>();
-        Assert.Null(proxyService.GetProxy());
+        // A loopback listener stands as the proxy: it asks for Basic credentials, then answers.
+        using var proxy = new TcpListener(IPAddress.Loopback, 0);
+        proxy.Start();
+        var heads = new List<string>();
+        _ = Task.Run(async () =>
+        {
+            using var client = await proxy.AcceptTcpClientAsync();
+            var stream = client.GetStream();
+            var reader = new StreamReader(stream, Encoding.ASCII);
+            var head = new StringBuilder();
+            for (var line = await reader.ReadLineAsync(); line is not null; line = await reader.ReadLineAsync())
+            {
+                head.AppendLine(line);
+                // An empty line ends a request's head.
+                if (line.Length > 0) continue;
+                lock (heads) heads.Add(head.ToString());
+                var answer = head.ToString().Contains("Proxy-Authorization: Basic Ym9iOnNlY3JldA==")
+                    ? "HTTP/1.1 200 OK\r\nContent-Length: 0\r\n\r\n"
+                    : "HTTP/1.1 407 Proxy Authentication Required\r\nProxy-Authenticate: Basic realm=\"proxy\"\r\nContent-Length: 0\r\n\r\n";
+                await stream.WriteAsync(Encoding.ASCII.GetBytes(answer));
+                head.Clear();
+            }
+        });
 
-        proxyService.ProxyConfig = new ProxyConfig { ProxyMode = ProxyMode.Manual, Host = "http://127.0.0.1:3128", ProxyAuth = ProxyAuth.Basic, UserId = "bob", Password = "secret" };
-        var proxy = proxyService.GetProxy();
+        app.Get<IProxyService>().ProxyConfig = new ProxyConfig { ProxyMode = ProxyMode.Manual, Host = $"http://{proxy.LocalEndpoint}", ProxyAuth = ProxyAuth.Basic, UserId = "bob", Password = "secret" };
 
-        var target = new Uri("http://drive.example/");
-        Assert.Equal(new Uri("http://127.0.0.1:3128"), proxy!.GetProxy(target));
-        Assert.Equal("secret", proxy.Credentials!.GetCredential(new Uri("http://127.0.0.1:3128"), "Basic")!.Password);
+        Assert.True(await app.Get<IApiClient>().HealthCheckAsync());
+        lock (heads)
+        {
+            Assert.StartsWith($"GET {new DriveV4.Models.ApiSettings("1.0").BaseAddress}healthcheck HTTP/1.1", heads[0]);
+            Assert.Contains("Proxy-Authorization: Basic Ym9iOnNlY3JldA==", heads[^1]);
+        }
     }
 }

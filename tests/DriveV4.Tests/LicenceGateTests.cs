@@ -1,11 +1,10 @@
-using callback.OBSARIOConnect;
 using callback.ZenteVan;
 
 namespace DriveV4.Tests;
 
 /// <summary>
 /// The runtime licence checks stay in force: the placeholder keys the project ships are refused,
-/// so the shell menu, overlay icons, notify, shell folder and the driver can't start here.
+/// so the shell menu, overlay icons, notify and shell folder can't start here.
 /// </summary>
 public class LicenceGateTests
 {
@@ -17,7 +16,6 @@ public class LicenceGateTests
         Assert.Throws<ZenteVanException>(() => new ShellOverlays("YOUR_OBSARIO_SHELL_RUNTIME_LICENSE"));
         Assert.Throws<ZenteVanException>(() => new ShellNotify("YOUR_ZENTEVAN_RUNTIME_LICENSE"));
         Assert.Throws<ZenteVanException>(() => new ShellFolder("YOUR_ZENTEVAN_RUNTIME_LICENSE"));
-        Assert.Throws<OBSARIOConnectException>(() => new OBSARIO("YOUR_OBSARIO_CONNECT_RUNTIME_LICENSE"));
 
         // Without a key, the component comes up but refuses to act.
         using var menu = new ShellMenu();

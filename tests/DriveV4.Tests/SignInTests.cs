@@ -1,5 +1,6 @@
 using DriveApiServer;
 using DriveV4.Core;
+using MessagePipe;
 
 namespace DriveV4.Tests;
 
@@ -81,11 +82,28 @@ public class SignInTests
     }
 
     [Fact]
-    public async Task AnExpiredAccessTokenIsRefreshedAndARefusedRefreshResetsTheTokens()
+    public async Task ASavedSessionIsRestoredWithNewTokens()
+    {
+        // App.RestoreLoginAsync: the saved tokens are refreshed at start.
+        using var app = await TestApp.CreateAsync();
+        await app.Get<IAuthService>().LoginAsync(app.User.Domain, app.User.LoginId, app.User.Password);
+        var tokens = app.Get<ITokenService>();
+        var saved = tokens.Token!.UserAccessToken;
+
+        var result = await app.Get<IAuthService>().RefreshAsync();
+
+        Assert.Equal(LoginStatus.Success, result.LoginStatus);
+        Assert.Equal(20, result.DiskSize);
+        Assert.Equal(app.Server.Sessions.Single(s => s.User == app.User).AccessToken, tokens.Token!.UserAccessToken);
+        Assert.DoesNotContain(app.Server.Sessions, s => s.AccessToken == saved);
+    }
+
+    [Fact]
+    public async Task AnExpiredAccessTokenIsRefreshedAndAnEndedSessionForcesALogout()
     {
         using var app = await TestApp.CreateAsync();
         app.Server.AddNode(app.User.Domain, null, "Shared");
-        await app.Get<IAuthService>().LoginAsync(app.User.Domain, app.User.LoginId, app.User.Password);
+        var fileSystem = await app.StartDriveAsync();
         var tokens = app.Get<ITokenService>();
         var expired = tokens.Token!.UserAccessToken;
         var api = app.Get<IApiClient>();
@@ -94,8 +112,12 @@ public class SignInTests
         Assert.Equal(1, await api.GetNodeCountAsync());
         Assert.NotEqual(expired, tokens.Token!.UserAccessToken);
 
+        // The refresh is refused too: the next sync call publishes the event ApplicationState logs out on.
+        var unauthorized = 0;
+        using var subscription = app.Get<IAsyncSubscriber<ApiUnauthorizedEvent>>().Subscribe((_, _) => { Interlocked.Increment(ref unauthorized); return ValueTask.CompletedTask; });
         app.Server.ExpireTokens(app.User, refreshTokens: true);
-        await Assert.ThrowsAsync<UnauthorizedAccessException>(() => api.GetNodeCountAsync());
+        await fileSystem.SyncDeltaNodesAsync();
+        Assert.True(unauthorized > 0);
         Assert.Null(tokens.Token!.UserAccessToken);
     }
 

@@ -44,7 +44,7 @@ public sealed class StateStoreTests : IDisposable
     };
 
     [Fact]
-    public void Entries_are_kept_and_returned_across_a_restart()
+    public void EntriesAreKeptAndReturnedAcrossARestart()
     {
         var file = Entry("f1", "d1", "a.txt", size: 14);
         file.SetExtendedDataValue("hash", "c0ffee");
@@ -82,7 +82,7 @@ public sealed class StateStoreTests : IDisposable
 
     /// <summary>Names are unique among siblings of one end point; each end point has a table of its own.</summary>
     [Fact]
-    public void A_second_entry_of_the_same_name_under_one_parent_is_refused()
+    public void ASecondEntryOfTheSameNameUnderOneParentIsRefused()
     {
         using var mps = NewSynchronizer();
         var local = mps.AddEndPoint("local", new RootOnlyFileSystem());
@@ -98,7 +98,7 @@ public sealed class StateStoreTests : IDisposable
 
     /// <summary>A change kept inside a state transaction that is rolled back is gone; a committed one stays, with its id given by the store.</summary>
     [Fact]
-    public void A_rolled_back_transaction_keeps_nothing()
+    public void ARolledBackTransactionKeepsNothing()
     {
         using var mps = NewSynchronizer();
         var state = mps.StateProvider;

@@ -80,7 +80,7 @@ public class UserStateViewModel : IDisposable
     public ReactiveCommand<Unit> Logout { get; }
 
     /// <summary>
-    /// Requested, ready, uploading and failed requests count as unsaved; the list is locked on its
+    /// Waiting, queued, uploading and failed requests count as unsaved; the list is locked on its
     /// SyncRoot because the synchronizer changes it from other threads.
     /// </summary>
     private static int CountPendingChanges(INodeSynchronizer nodeSynchronizer)
