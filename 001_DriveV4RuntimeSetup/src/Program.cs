@@ -109,6 +109,7 @@ public class Program
             }
             // Exit code 1 means the process lacks administrator rights. Exit code 2 means an
             // install step failed. Uninstall failures never change the exit code.
+            loggerFactory.Dispose();
             Environment.Exit(1);
         }
 
@@ -161,6 +162,7 @@ public class Program
                     Console.WriteLine("何かキーを押してください。");
                     Console.ReadLine();
                 }
+                loggerFactory.Dispose();
                 Environment.Exit(2);
             }
         }
@@ -221,6 +223,7 @@ public class Program
                     Console.WriteLine("何かキーを押してください。");
                     Console.ReadLine();
                 }
+                loggerFactory.Dispose();
                 Environment.Exit(2);
             }
         }
