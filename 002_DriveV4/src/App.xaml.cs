@@ -320,7 +320,14 @@ public partial class App : Application
 
     applicationState.SplashStatusText = $"ログイン状態を確認中...";
     await Task.Delay(200);
-    await RestoreLoginAsync();
+    try
+    {
+      await RestoreLoginAsync();
+    }
+    catch (Exception ex)
+    {
+      _logger.ZLogError(ex, $"[OnLaunched] Failed to restore login.");
+    }
 
     splashWindow.Close();
     splashWindow.Dispose();
