@@ -210,7 +210,7 @@ public class ApplicationState : BindableBase
             }
 
             // Mount blocks, so it runs off the UI thread.
-            await Task.Run(() => _drive.Mount("V:"));
+            await Task.Run(() => _drive.Mount(_drive.DriveLetter));
         }
         finally
         {
