@@ -33,7 +33,7 @@ public class NotificationService : IDisposable
                 // messages in one batch get the same flush time, while DateTime still holds each
                 // message's arrival time in local time.
                 foreach (var p in pending)
-                    p.NotifyTime = timeProvider.GetUtcNow().DateTime;
+                    p.NotifyTime = timeProvider.GetUtcNow().LocalDateTime;
                 // A single pending message keeps its own toast. Two or more collapse into one
                 // summary toast that gives only the count, for example five messages within the
                 // window give "5 件の通知があります。".
