@@ -504,10 +504,15 @@ namespace ShellN
      InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIUnknown)]
     interface IFilePlaceholderCallback
     {
+        [PreserveSig]
         HRESULT ShouldContinue();
+        [PreserveSig]
         HRESULT OnProgress(ulong total, ulong progress);
+        [PreserveSig]
         HRESULT OnComplete(HRESULT hr);
+        [PreserveSig]
         HRESULT OnCompleteWithResult(HRESULT hr, [MarshalAs(UnmanagedType.IUnknown)] object result);
+        [PreserveSig]
         HRESULT OnCompleteForThumbnail(HRESULT hr, uint ui1, uint ui2);
     };
 
@@ -515,6 +520,7 @@ namespace ShellN
      InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIUnknown)]
     interface IFolderType
     {
+        [PreserveSig]
         HRESULT GetFolderType (out Guid pTypeId);
     }
 
