@@ -66,7 +66,7 @@ namespace ShellN
         [PreserveSig]
         HRESULT GetGroupBy(out PropertyKey pkey, out Boolean pfAscending);
         [PreserveSig]
-        HRESULT SetViewProperty(IntPtr pidl, ref PropertyKey propkey, ref PropVariant[] propvar);
+        HRESULT SetViewProperty(IntPtr pidl, ref PropertyKey propkey, [In] PropVariant propvar);
         [PreserveSig]
         HRESULT GetViewProperty(IntPtr pidl, ref PropertyKey propkey, [In, Out] PropVariant ppropvar);
         [PreserveSig]
