@@ -35,7 +35,7 @@ namespace ShellN
         HRESULT AddMasked(IntPtr hbmImage, uint crMask, out int pi);
 
         [PreserveSig]
-        HRESULT Draw(ref int pimldp);
+        HRESULT Draw(IntPtr pimldp);
 
         [PreserveSig]
         HRESULT Remove(int i);
@@ -48,7 +48,7 @@ namespace ShellN
         HRESULT GetIcon(int i, ILD flags, out IntPtr picon);
 
         [PreserveSig]
-        HRESULT GetImageInfo(int i, out int pImageInfo);
+        HRESULT GetImageInfo(int i, IntPtr pImageInfo);
 
         [PreserveSig]
         HRESULT Copy(int iDst, [MarshalAs(UnmanagedType.IUnknown)] object punkSrc, int iSrc, uint uFlags);
