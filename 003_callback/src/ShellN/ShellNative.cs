@@ -280,16 +280,19 @@ namespace ShellN
     internal interface IQosRecorder
     {
         /// <summary>
-        /// There is no PreserveSig on these four methods. A failing HRESULT from native code is
-        /// therefore thrown as an exception, and the declared HRESULT return is the marshaled
-        /// retval, not the call status.
+        /// These four methods are PreserveSig, so the declared HRESULT return is the call status
+        /// returned by native code.
         /// </summary>
+        [PreserveSig]
         HRESULT SetScenarioResult(HRESULT hr, uint i);
+        [PreserveSig]
         HRESULT RecordApiResult(uint i, HRESULT hr,
                 uint nLocalCacheResult,
                 uint nPartitionStatus
         );
+        [PreserveSig]
         HRESULT AddExtraUint32Data(uint data);
+        [PreserveSig]
         HRESULT AddExtraStringData([MarshalAs(UnmanagedType.LPWStr)]string data);
 
     }
@@ -383,7 +386,7 @@ namespace ShellN
 
         [PreserveSig]
         HRESULT SetToolbarItems(
-            [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] nint lpButtons,
+            nint lpButtons,
                 int nButtons, uint uFlags);
     }
 
