@@ -113,6 +113,6 @@ namespace ShellN
 
         [PreserveSig]
         HRESULT GetBool(ref PropertyKey key,//REFPROPERTYKEY key,
-        out bool pf);
+        [MarshalAs(UnmanagedType.Bool)] out bool pf);
     }
 }
