@@ -15,11 +15,11 @@ namespace ShellN
     internal interface IShellLinkW
     {
         /// <summary>
-        /// pszFile is a string, not a StringBuilder, so the path written by the shell is not seen
-        /// by the caller; cch gives the buffer size in characters.
+        /// pszFile is a StringBuilder, so the path written by the shell is seen by the caller;
+        /// cch gives the buffer size in characters.
         /// </summary>
         [PreserveSig]
-        HRESULT GetPath([MarshalAs(UnmanagedType.LPWStr)] string pszFile, int cch, ref WIN32_FIND_DATA pfd,
+        HRESULT GetPath([MarshalAs(UnmanagedType.LPWStr)] StringBuilder pszFile, int cch, ref WIN32_FIND_DATA pfd,
             uint fFlags);
 
         [PreserveSig] HRESULT GetIDList(out IntPtr ppidl);
