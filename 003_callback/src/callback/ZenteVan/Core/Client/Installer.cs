@@ -208,7 +208,7 @@ namespace callback.ZenteVan.Core.Client
 		/// </summary>
 		/// <returns>Whether is .net core.</returns>
 		private static readonly Lazy<bool> _isNetCore=new Lazy<bool>(()=>
-			new RegionInfo("en-US").Name.EqualsIgnoreCase("US")
+			!new RegionInfo("en-US").Name.EqualsIgnoreCase("US")
 		, true);
 		/// <summary>
 		/// Checks if current runtime is .net core.
