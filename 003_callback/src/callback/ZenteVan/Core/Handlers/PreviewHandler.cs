@@ -99,13 +99,12 @@ namespace callback.ZenteVan.Core.Handlers
 			var site=this.Site as IPreviewHandlerFrame;
 			if (site!=null)
 			{
-				// The site reference is released before the result is checked, so a failing
-				// HRESULT still does not leak the frame.
+				// The site reference stays held in Site, so it is not released here.
 				var hr=site.TranslateAcceleratorW(ref msg);
-				Marshal.ReleaseComObject(site);
-				// Errors from the frame surface as exceptions here, but the COM wrapper still
-				// returns S_OK to the shell.
+				// Errors from the frame surface as exceptions here; otherwise the COM wrapper
+				// returns the frame's result to the shell.
 				hr.ThrowOnError(true);
+				this.translateAcceleratorResult=hr;
 			}
 		}
 
@@ -198,9 +197,12 @@ namespace callback.ZenteVan.Core.Handlers
 		HRESULT IPreviewHandler.TranslateAcceleratorW(ref MSG pmsg)
 		{
 			this.Trace(TraceLevel.Verbose, "msg:" + pmsg.message + " wParam:" + pmsg.wParam.ToHex() + " lParam:" + pmsg.lParam.ToHex());
+			this.translateAcceleratorResult=S_OK;
 			this.TranslateAcceleratorW(pmsg);
-			return S_OK;
+			return this.translateAcceleratorResult;
 		}
+
+		private HRESULT translateAcceleratorResult;
 
 		/// <summary>
 		/// This method asks the preview handler which window (if any) out of all its windows currently has focus. For example, if the preview handler has an edit box and the edit box has focus, the preview handler must return the HWND for the edit box.
