@@ -89,6 +89,7 @@ namespace callback.ZenteVan.Core.Ipc
             result.SyncRootFileId = info.SyncRootFileId;
             // A length of zero gives an empty array, and a negative length throws.
             result.FileIdentity = new byte[info.FileIdentityLength];
+            Marshal.Copy(IntPtr.Add(ptr, _fileIdentityBasicOffset), result.FileIdentity, 0, info.FileIdentityLength);
             return result;
         }
 
@@ -107,6 +108,7 @@ namespace callback.ZenteVan.Core.Ipc
             result.FileId = info.FileId;
             result.SyncRootFileId = info.SyncRootFileId;
             result.FileIdentity = new byte[info.FileIdentityLength];
+            Marshal.Copy(IntPtr.Add(ptr, _fileIdentityStandardOffset), result.FileIdentity, 0, info.FileIdentityLength);
             return result;
         }
     }
