@@ -70,8 +70,8 @@ namespace callback.ZenteVan.Core
         }
 
         /// <summary>
-        /// Returns false when the key is absent. The column is also taken out of Columns, and its
-        /// flags keep whether it was deleted or had only just been added.
+        /// Returns false when the key is absent. A column that had only just been added is taken out
+        /// of Columns; an existing one stays in Columns marked deleted.
         /// </summary>
         public Boolean RemoveVisibleColumn(PropertyKey key)
         {
@@ -90,7 +90,7 @@ namespace callback.ZenteVan.Core
 
             column.HasChanged = false;
             column.IsNew = false;
-            return _columns.Remove(column);
+            return column.IsDeleted || _columns.Remove(column);
         }
 
     }
