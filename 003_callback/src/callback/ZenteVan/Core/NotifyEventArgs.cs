@@ -6,7 +6,7 @@ namespace callback.ZenteVan.Core
 	public sealed class NotifyEventArgs : EventArgs, IWithIdList
 	{
 		/// <summary>
-		/// ExtendedEvent is never assigned here, so it always keeps its default value.
+		/// ExtendedEvent is read from the payload of extended events; otherwise it keeps its default value.
 		/// </summary>
 		internal NotifyEventArgs(ShellItemIdList idList, WindowsShell.SHCNE @event)
 		{
@@ -15,7 +15,11 @@ namespace callback.ZenteVan.Core
 			// Extended events carry their data in the payload of the first identifier; for other
 			// events, or an empty list, ExtendedEventData stays null.
 			if (Event == WindowsShell.SHCNE.SHCNE_EXTENDED_EVENT && idList != null && idList.Count > 0)
+			{
 				ExtendedEventData = idList[0].Payload;
+				if (ExtendedEventData != null && ExtendedEventData.Length >= sizeof(int))
+					ExtendedEvent = (WindowsShell.SHCNEE)BitConverter.ToInt32(ExtendedEventData, 0);
+			}
 		}
 
 		/// <summary>Gets the shell item identifier list that indicates the item(s) affected by this notification.</summary>
