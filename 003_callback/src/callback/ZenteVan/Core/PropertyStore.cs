@@ -30,8 +30,8 @@ namespace callback.ZenteVan.Core
         private readonly Dictionary<PropertyKey, int> _index = new Dictionary<PropertyKey, int>();
 
         /// <summary>
-        /// Freeze and Clone only lock on this object, so SetValue calls do not take it and are not
-        /// held off while a copy is made.
+        /// Freeze and SetValue lock on this object, so SetValue calls are held off while a copy is
+        /// made.
         /// </summary>
         private readonly object _freezeLock = new object();
 
@@ -243,24 +243,27 @@ namespace callback.ZenteVan.Core
         /// </remarks>
         public virtual void SetValue(PropertyKey key, object value)
         {
-            // An existing key keeps its first position, so replacing a value never reorders Keys.
-            int index = GetIndex(key);
+            lock (_freezeLock)
+            {
+                // An existing key keeps its first position, so replacing a value never reorders Keys.
+                int index = GetIndex(key);
 
-            if (index < 0)
-            {
-                // Indices are not reused.
-                index = _keys.Count;
-                // _index.Add comes first so a duplicate key throws before either list grows, and
-                // the three collections stay the same length.
-                _index.Add(key, index);
-                _keys.Add(key);
-                _values.Add(value);
-            }
-            else
-            {
-                // A null value is stored as it is, so the key is still counted and still listed in
-                // Keys.
-                _values[index] = value;
+                if (index < 0)
+                {
+                    // Indices are not reused.
+                    index = _keys.Count;
+                    // _index.Add comes first so a duplicate key throws before either list grows, and
+                    // the three collections stay the same length.
+                    _index.Add(key, index);
+                    _keys.Add(key);
+                    _values.Add(value);
+                }
+                else
+                {
+                    // A null value is stored as it is, so the key is still counted and still listed in
+                    // Keys.
+                    _values[index] = value;
+                }
             }
         }
 
