@@ -1095,6 +1095,9 @@ namespace callback.ZenteVan.Core
                     return hr.Value;
                 }
 
+                // The data object now owns the descriptor block.
+                handle = IntPtr.Zero;
+
                 // Register the CF_FILECONTENTS format.
                 int fcFormat = RegisterClipboardFormat(CFSTR_FILECONTENTS);
                 for (int i = 0; i < descriptors.Count; i++)
@@ -1103,14 +1106,14 @@ namespace callback.ZenteVan.Core
                     // now. The data object then no longer depends on the source stream staying
                     // readable. Otherwise each item is offered as a TYMED_ISTREAM medium that
                     // reads from the descriptor's stream.
-                    if (realizeStreams)
+                    if (realizeStreams && descriptors[i].Stream != null)
                     {
                         // Since this dataobject might be volatile and we have a custom stream we need to realize the stream or it might stop working.
                         // Let's try to copy the stream to a memory stream.
                         MemoryStream ms = descriptors[i].Stream as MemoryStream;
                         // A MemoryStream is used directly. Any other stream is copied from its
-                        // current position. If Stream is null, CopyTo throws here even when a
-                        // GetStreamFunc was provided.
+                        // current position. A descriptor with only a GetStreamFunc is offered
+                        // as a stream medium instead.
                         if (ms == null)
                         {
                             ms = new MemoryStream();
@@ -1170,8 +1173,8 @@ namespace callback.ZenteVan.Core
             {
                 // The handle is freed here only when SetData threw. After a successful SetData
                 // with fRelease set, the data object owns the handle, so freeing it would release
-                // memory it still uses. If an exception comes from a later FileContents step, this
-                // frees a handle the data object already took.
+                // memory it still uses. The handle is cleared once the data object takes it, so
+                // a later FileContents exception frees nothing.
                 Marshal.FreeHGlobal(handle);
                 if (throwOnError)
                 {
