@@ -324,12 +324,12 @@ namespace callback.ZenteVan.Core
             if (idList == null)
                 throw new ArgumentNullException(nameof(idList));
 
-            // Only a root can resolve an absolute id list, since the walk assumes idList.Parent's
-            // depth is where this folder sits.
+            // Only a root can resolve an absolute id list, since the walk assumes this folder's
+            // own id list depth is where it sits.
             CheckRoot();
-            // The root's own depth is taken from idList.Parent, so the list must point to an item
+            // The root's own depth is taken from its IdList, so the list must point to an item
             // directly or indirectly below this root.
-            ShellItemIdList rootPidl = idList.Parent;
+            ShellItemIdList rootPidl = IdList;
             ShellFolder inner = this;
             // The walk starts at the first id below this root. For a root at depth 2 and an idList
             // of depth 4, it visits idList[2] and idList[3] and returns the item found at [3].
