@@ -352,12 +352,12 @@ namespace callback.ZenteVan.Core {
             if (parent is null)
                 throw new ArgumentNullException(nameof(parent));
 
-            // The terminators are compared too, so a parent that holds real items matches only
-            // when this list is the same length.
+            // The parent's terminator is not compared, so any list that starts with the parent's
+            // items matches.
             if (parent.Count > this.Count)
                 return false;
 
-            for (var i = 0; i < parent.Count; i++)
+            for (var i = 0; i < parent.IdCount; i++)
                 if (!parent[i].Equals(this[i]))
                     return false;
 
