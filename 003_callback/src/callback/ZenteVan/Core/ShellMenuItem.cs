@@ -291,6 +291,11 @@ namespace callback.ZenteVan.Core
                 return this;
             }
 
+            if (this is ShellMenuSendToItem)
+            {
+                return new ShellMenuSendToItem { InsertBeforeItem = this.InsertBeforeItem };
+            }
+
             var newItem = new ShellMenuItem(menu, this.Text);
             newItem.InsertBeforeItem = this.InsertBeforeItem;
             newItem.InsertBeforeByPosition = this.InsertBeforeByPosition;
