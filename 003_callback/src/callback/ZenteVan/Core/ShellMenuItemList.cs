@@ -65,8 +65,18 @@ namespace callback.ZenteVan.Core
             }
             set
             {
-                // The indexer setter bypasses the read-only check and does not update the Id
-                // lookup.
+                // The indexer setter honours the read-only check and keeps the Id lookup in step.
+                CheckReadOnly();
+
+                var menu = this.Menu;
+                if (menu != null)
+                {
+                    menu._byId.Remove(_list[index].Id);
+                    if ((!value.IsSeparator) && (!(value is ShellMenuSendToItem)))
+                    {
+                        menu._byId[value.Id] = value;
+                    }
+                }
                 _list[index] = value;
             }
         }
@@ -248,9 +258,16 @@ namespace callback.ZenteVan.Core
         {
             CheckReadOnly();
 
-            // Clears the whole menu lookup, including entries from other lists of the same menu.
+            // Removes only this list's items and their children from the menu lookup.
+            var menu = this.Menu;
+            if (menu != null)
+            {
+                foreach (var item in AllItems)
+                {
+                    menu._byId.Remove(item.Id);
+                }
+            }
             _list.Clear();
-            this.Menu?._byId.Clear();
         }
 
         public virtual bool Remove(ShellMenuItem item)
