@@ -63,7 +63,7 @@ namespace callback.ZenteVan.Core
         /// Accepts a signed Int64 while Value returns ulong, so the cast back must match the type
         /// that the base stores.
         /// </summary>
-        public UInt64KeyShellItemId(Int64 value) : base(value)
+        public UInt64KeyShellItemId(Int64 value) : base(unchecked((ulong)value))
         {
         }
 
