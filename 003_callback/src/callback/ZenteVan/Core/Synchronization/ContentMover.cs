@@ -641,7 +641,7 @@ namespace callback.ZenteVan.Core.Synchronization
             if (destEntry == null)
             {
                 Log(TraceLevel.Warning, jobChange.DestinationSynchronizer, $"Cannot find destination entry for change {jobChange.Trace()}.");
-                return;
+                throw new SynchronizationException($"JobChange {jobChange.Trace()} has no destination entry.");
             }
             var destFs = jobChange.DestinationSynchronizer.FileSystemWrite;
             ISyncFileSystemWriteAsync destFsAsync = null;
@@ -655,7 +655,7 @@ namespace callback.ZenteVan.Core.Synchronization
             }
             // The change is marked as uploading only after the destination entry was obtained and
             // the destination was found writable. The finally block clears the mark on every exit
-            // path, including the early returns for a missing file, a partial placeholder or
+            // path, including the early exits for a missing file, a partial placeholder or
             // reported errors.
             _uploadings[jobChange.State.ChangeId] = true;
             try
@@ -665,8 +665,8 @@ namespace callback.ZenteVan.Core.Synchronization
                 var fileInfo = new FileInfo(fileName);
                 // When the local copy is missing, nothing is uploaded. Instead a Changed event is
                 // raised on the source endpoint for the parent entry, which requests that the
-                // source be read again. The method then returns without changing the status set by
-                // the caller.
+                // source be read again. The method then throws, so the caller does not mark the
+                // change as uploaded.
                 if (!fileInfo.Exists)
                 {
                     var sep = jobChange.SourceSynchronizer;
@@ -676,7 +676,7 @@ namespace callback.ZenteVan.Core.Synchronization
                         var parentEntry = new StateSyncEntry() { Id = jobChange.Change.ParentEntryId };
                         sep.AddFileSystemEvent(new SyncFileSystemEventArgs(SyncFileSystemEventType.Changed, DateTime.Now, parentEntry));
                     }
-                    return;
+                    throw new SynchronizationException($"JobChange {jobChange.Trace()} source file '{fileName}' doesn't exist.");
                 }
                 // A placeholder that is only partially on disk cannot be read as complete content,
                 // so the upload is abandoned for now.
@@ -684,7 +684,7 @@ namespace callback.ZenteVan.Core.Synchronization
                 if (state.HasFlag(SB_PLACEHOLDER_STATE.SB_PLACEHOLDER_STATE_PARTIALLY_ON_DISK))
                 {
                     Log(TraceLevel.Warning, jobChange.DestinationSynchronizer, $"File at path '{fileName}' is a placeholder partially on disk. It cannot be used as a source for data.");
-                    return;
+                    throw new SynchronizationException($"JobChange {jobChange.Trace()} source file '{fileName}' is partially on disk.");
                 }
                 var setContentOptions = new SyncSetEntryContentOptions() { CancellationToken = _cancellationTokenSource.Token, JobChange = jobChange };
                 if ((destFs?.HasCapability(SyncFileSystemCapability.SetPartialContent) ?? false) ||
@@ -726,7 +726,7 @@ namespace callback.ZenteVan.Core.Synchronization
                         }
                         if (context.HasErrors)
                         {
-                            return;
+                            throw new SynchronizationException($"JobChange {jobChange.Trace()} upload to destination endpoint {jobChange.DestinationSynchronizer?.ToString()} reported errors.");
                         }
                     }
                 }
@@ -746,7 +746,7 @@ namespace callback.ZenteVan.Core.Synchronization
                         }
                         if (context.HasErrors)
                         {
-                            return;
+                            throw new SynchronizationException($"JobChange {jobChange.Trace()} upload to destination endpoint {jobChange.DestinationSynchronizer?.ToString()} reported errors.");
                         }
                     }
                 }
@@ -771,7 +771,7 @@ namespace callback.ZenteVan.Core.Synchronization
                 }
                 if (context.HasErrors)
                 {
-                    return;
+                    throw new SynchronizationException($"JobChange {jobChange.Trace()} upload to destination endpoint {jobChange.DestinationSynchronizer?.ToString()} reported errors.");
                 }
                 Log(TraceLevel.Verbose, jobChange.DestinationSynchronizer, $"Uploaded destination for change {jobChange.Trace()}.");
             }
@@ -848,7 +848,7 @@ namespace callback.ZenteVan.Core.Synchronization
                         await MultiPointSynchronizer.SafeCallAsync(context, GetEntryContentAsync(context, sourceSynchronizer, jobChange.Change, file, options)).ConfigureAwait(false);
                         if (context.HasErrors)
                         {
-                            return;
+                            throw new SynchronizationException($"JobChange {jobChange.Trace()} download from source endpoint {sourceSynchronizer?.ToString()} reported errors.");
                         }
                     }
                 }
@@ -863,7 +863,7 @@ namespace callback.ZenteVan.Core.Synchronization
                         await MultiPointSynchronizer.SafeCallAsync(context, GetEntryContentAsync(context, sourceSynchronizer, jobChange.Change, file, options)).ConfigureAwait(false);
                         if (context.HasErrors)
                         {
-                            return;
+                            throw new SynchronizationException($"JobChange {jobChange.Trace()} download from source endpoint {sourceSynchronizer?.ToString()} reported errors.");
                         }
                     }
                 }
