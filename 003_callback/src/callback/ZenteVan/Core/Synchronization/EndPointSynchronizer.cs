@@ -1783,9 +1783,9 @@ namespace callback.ZenteVan.Core.Synchronization
                     return 0;
 
                 if (this._parents.TryGetValue(id1, out HashSet<string> parents) && parents.Contains(id2))
-                    return 1;
-                if (this._parents.TryGetValue(id2, out parents) && parents.Contains(id1))
                     return -1;
+                if (this._parents.TryGetValue(id2, out parents) && parents.Contains(id1))
+                    return 1;
 
                 return 0;
             }
@@ -1907,6 +1907,16 @@ namespace callback.ZenteVan.Core.Synchronization
             // Events that arrive while the state is read-only are dropped, not buffered.
             if (this.MultiPointSynchronizer.IsStateReadOnly)
                 return;
+
+            // Without an event buffer, the parent folders of the events are rescanned at once.
+            if (this._events == null)
+            {
+                var directEvents = eventArgs.Events.ToList();
+                directEvents.Sort();
+                foreach (var directParentId in directEvents.Where(e => e.Entry.ParentId != null).Select(e => e.Entry.ParentId).Distinct().ToList())
+                    this.UpdateState(directParentId, directEvents);
+                return;
+            }
 
             // Events are buffered and the timer is restarted on each arrival, so processing starts
             // once the grouping timeout passes with no new event. Example: with a 500 ms timeout
