@@ -200,7 +200,7 @@ namespace callback.ZenteVan.Core.Synchronization
                                 {
                                     Log(TraceLevel.Info, "Creating missing parent entry for deleted job change " + failedJobChange.Trace() + ".");
                                     SyncContext context = epSync.MultiPointSynchronizer.NewContext();
-                                    CreateEntry(context, parentFilePath, parentEntry);
+                                    CreateEntry(context, Path.Combine(DirectoryPath, parentFilePath), parentEntry);
                                 }
                             }
                         }
@@ -837,7 +837,24 @@ namespace callback.ZenteVan.Core.Synchronization
                 {
                     return;
                 }
-                CreateEntry(context, fromPath, entry);
+                if (options.IsTemporary && !IOUtilities.PathIsChild(this.DirectoryPath, fromPath, true))
+                {
+                    // The temp folder is outside the sync root and not watched, so the entry is
+                    // created directly.
+                    fromPath.FileCreateDirectory();
+                    if (entry.IsDirectory)
+                    {
+                        DirectoryCreate(fromPath);
+                    }
+                    else
+                    {
+                        FileCreate(fromPath);
+                    }
+                }
+                else
+                {
+                    CreateEntry(context, fromPath, entry);
+                }
                 fsEntry = FileSystemEntry.FromPath(fromPath);
             }
             CopyTo(fsEntry, entry);
