@@ -58,12 +58,12 @@ namespace callback.ZenteVan.Core.Synchronization
         }
         public override int GetHashCode()
         {
-            // Paths hash by case-sensitive string hash while Equals ignores case, so defs
-            // differing only in case can land in different HashSet slots.
+            // Paths hash ignoring case, in line with Equals, so defs differing only in case
+            // land in the same HashSet slot.
             int hashCode = 0;
             if (this.Action != null) { hashCode ^= this.Action.Value.GetHashCode(); }
-            if (this.Path != null) { hashCode ^= this.Path.GetHashCode(); }
-            if (this.OldPath != null) { hashCode ^= this.OldPath.GetHashCode(); }
+            if (this.Path != null) { hashCode ^= StringComparer.OrdinalIgnoreCase.GetHashCode(this.Path); }
+            if (this.OldPath != null) { hashCode ^= StringComparer.OrdinalIgnoreCase.GetHashCode(this.OldPath); }
             return hashCode;
         }
         public override bool Equals(object obj)
