@@ -68,16 +68,23 @@ namespace callback.ZenteVan.Core.Synchronization
                 if (other.Event == null)
                     return EventTime.CompareTo(other.EventTime);
                 else
-                    return EventTime.CompareTo(other.Event.EventTime);
+                {
+                    int noEventByTime = EventTime.CompareTo(other.Event.EventTime);
+                    return noEventByTime != 0 ? noEventByTime : -1;
+                }
             }
 
             if (other.Event == null)
-                return Event.EventTime.CompareTo(other.EventTime);
+            {
+                int otherNoEventByTime = Event.EventTime.CompareTo(other.EventTime);
+                return otherNoEventByTime != 0 ? otherNoEventByTime : 1;
+            }
 
-            // Events of different types order by the numeric value of the event type before time,
-            // so all events of a lower type come first regardless of when they happened.
-            if (Event.Type == other.Event.Type)
-                return Event.EventTime.CompareTo(other.Event.EventTime);
+            // Events order by time; events at the same time order by the numeric value of the
+            // event type, with events without a file system event first.
+            int byEventTime = Event.EventTime.CompareTo(other.Event.EventTime);
+            if (byEventTime != 0)
+                return byEventTime;
 
             return ((int)Event.Type).CompareTo((int)other.Event.Type);
         }
