@@ -11,6 +11,6 @@ namespace callback.ZenteVan.Core.Synchronization
         /// <summary>
         /// Uses the FileAttributes.Hidden value so it matches the file system attribute bit.
         /// </summary>
-        Hidden = FileAttributes.Hidden
+        Hidden = (int)FileAttributes.Hidden
     }
 }
