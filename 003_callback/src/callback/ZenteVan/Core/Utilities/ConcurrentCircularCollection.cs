@@ -177,8 +177,9 @@ namespace callback.ZenteVan.Core.Utilities {
 		/// </returns>
 		public IReadOnlyList<T> GetTail(long startIndex, out long lostCount)
 		{
-			// TotalCount and Count are read outside the lock, so a concurrent Add may change them
-			// between the check, the snapshot and this arithmetic.
+			// TotalCount and Count are read under the lock, so they stay consistent with the
+			// snapshot and this arithmetic.
+			lock(SyncObject) {
 			if((startIndex < 0) || (startIndex >= TotalCount)) {
 				throw new ArgumentOutOfRangeException(nameof(startIndex));
 			}
@@ -197,6 +198,7 @@ namespace callback.ZenteVan.Core.Utilities {
 				return neededItems;
 			}
 			return allItems;
+			}
 		}
 
 		/// <summary>
