@@ -601,9 +601,15 @@ namespace callback.ZenteVan.Core.Utilities
                     if (child.IsDirectory)
                         items.Add(child);
                 }
-                foreach (var item in items)
-                    foreach (var child in item.EnumerateAllChildren(options, bufferSize, throwOnError))
+                for (int i = 0; i < items.Count; i++)
+                {
+                    foreach (var child in items[i].EnumerateChildren(bufferSize, throwOnError))
+                    {
                         yield return child;
+                        if (child.IsDirectory)
+                            items.Add(child);
+                    }
+                }
             }
             else
             {
