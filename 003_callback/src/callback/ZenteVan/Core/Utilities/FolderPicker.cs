@@ -176,9 +176,9 @@ namespace callback.ZenteVan.Core.Utilities
             }
             if (FileNameLabel != null)
             {
-                // FileNameLabel is passed to SetFileName, which pre-fills the name box; it does
-                // not set the label text.
-                frm.SetFileName(FileNameLabel);
+                // FileNameLabel is passed to SetFileNameLabel, which sets the text of the label
+                // beside the name box.
+                frm.SetFileNameLabel(FileNameLabel);
             }
 
             // Without an explicit owner, the process main window is used, and if there is none,
