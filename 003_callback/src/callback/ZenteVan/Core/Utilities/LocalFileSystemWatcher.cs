@@ -841,6 +841,9 @@ namespace callback.ZenteVan.Core.Utilities {
                     // handler cannot stop the watch.
                     watcher.ReadChanges(false);
                     watcher.OnError(watcher, new ErrorEventArgs(new Win32Exception(errorCode)));
+                    if (errorCode != 1022) {
+                        return;
+                    }
                 }
                 // This will occur if ERROR_NOTIFY_ENUM_DIR occurs.
                 // The buffer throws away its changes when too much activity occurs at once and must be resized.
