@@ -57,7 +57,7 @@ namespace callback.ZenteVan.Core.Utilities
                 if (_list.Count == 0)
                 {
                     // '' => ('', '')
-                    if (segment.Length == 0)
+                    if (segment.Length == 0 && segments.Length > 1)
                     {
                         IsAbsolute = true;
                         _list.Add(segment);
@@ -314,7 +314,7 @@ namespace callback.ZenteVan.Core.Utilities
                 }
             }
 
-            if (_list.Count == 1)
+            if (_list.Count <= 1)
             {
                 return null;
             }
