@@ -333,9 +333,12 @@ namespace callback.ZenteVan.Core.Utilities
 			int flags = ViewToInt(view);
 			IntPtr hResult;
 			// An empty subkey name opens the hive itself, so that the WOW64 view flag takes
-			// effect. Full access is requested, so opening a machine-wide hive can fail with an
-			// access error when the process is not elevated.
-			CheckResult(RegistryNative.RegOpenKeyEx(hKey, string.Empty, 0, RegistryConstants.KEY_ALL_ACCESS | flags, out hResult));
+			// effect. Full access is requested first, and read access is requested when full
+			// access is refused.
+			int res = RegistryNative.RegOpenKeyEx(hKey, string.Empty, 0, RegistryConstants.KEY_ALL_ACCESS | flags, out hResult);
+			if (res != 0)
+				res = RegistryNative.RegOpenKeyEx(hKey, string.Empty, 0, RegistryConstants.KEY_READ | flags, out hResult);
+			CheckResult(res);
 			return new RegistryKey(hResult);
 		}
 
@@ -355,6 +358,24 @@ namespace callback.ZenteVan.Core.Utilities
 					}
 			}
 			throw new RegistryException("Wrong buffer length");
+		}
+
+		private static object BufToValue(byte[] buf, int size, int type)
+		{
+			switch ((RegistryValueKind)type)
+			{
+				case RegistryValueKind.String:
+				case RegistryValueKind.ExpandString:
+					return size >= 2 ? System.Text.Encoding.Unicode.GetString(buf, 0, size - 2) : string.Empty;
+				case RegistryValueKind.MultiString:
+					return System.Text.Encoding.Unicode.GetString(buf, 0, size).Split(new[] { '\0' }, StringSplitOptions.RemoveEmptyEntries);
+				case RegistryValueKind.DWord:
+				case RegistryValueKind.QWord:
+					return BufToInt(buf, size);
+			}
+			byte[] data = new byte[size];
+			Array.Copy(buf, data, size);
+			return data;
 		}
 
 		/// <summary>
@@ -406,12 +427,12 @@ namespace callback.ZenteVan.Core.Utilities
 			CheckHandle();
 			byte[] bufValue;
 			// A null value writes zero bytes with whatever kind was given. Strings are written as
-			// UTF-16 without a terminator. The kind must match the managed type; for example, a
+			// UTF-16 with a terminator. The kind must match the managed type; for example, a
 			// long with DWord throws.
 			if (value == null)
 				bufValue = new byte[0];
 			else if (valueKind == RegistryValueKind.String && value is string val)
-				bufValue = System.Text.Encoding.Unicode.GetBytes(val);
+				bufValue = System.Text.Encoding.Unicode.GetBytes(val + "\0");
 			else if (valueKind == RegistryValueKind.DWord && (value is int || value is byte || value is Int16 || value is UInt16))
 				bufValue = BitConverter.GetBytes(unchecked((uint)Convert.ToInt32(value)));
 			else if (valueKind == RegistryValueKind.QWord && (value is int || value is byte || value is Int16 || value is UInt16 || value is Int64 || value is UInt64))
@@ -446,27 +467,22 @@ namespace callback.ZenteVan.Core.Utilities
 			byte[] bufValue = new byte[lpSize];
 
 			int err = RegistryNative.RegQueryValueEx(_hKey, valueName, null, ref lpType, bufValue, ref lpSize);
-			// A first read of more than 8 bytes is taken to be a string: the second read fills the
-			// exact size, and the trailing two-byte UTF-16 terminator is cut off. For example,
-			// "ab" stores 6 bytes and decodes bytes 0..3. Binary or multi-string data longer than
-			// 8 bytes also comes back as a string.
+			// A first read of more than 8 bytes is repeated with the exact size, and the data is
+			// decoded by its value type. For strings the trailing two-byte UTF-16 terminator is
+			// cut off. For example, "ab" stores 6 bytes and decodes bytes 0..3.
 			if (err == RegistryConstants.ERROR_MORE_DATA)
 			{
 				// Get a buffer that is big enough.
 				bufValue = new byte[lpSize];
 				err = RegistryNative.RegQueryValueEx(_hKey, valueName, null, ref lpType, bufValue, ref lpSize);
 				CheckResult(err);
-				if (lpSize >= 2)
-					return System.Text.Encoding.Unicode.GetString(bufValue,0,lpSize-2);
-				else
-					return string.Empty;
+				return BufToValue(bufValue, lpSize, lpType);
             }
 			// Any failure here, including a missing value, yields defaultValue rather than an
-			// exception. Data of 8 bytes or fewer goes on to BufToInt, so a short string such as
-			// "a" (4 bytes) is read as an Int32.
+			// exception. Data of 8 bytes or fewer is decoded by its value type in the same way.
 			if ((err != 0) || (lpSize == 0))
 				return defaultValue;
-			return BufToInt(bufValue,lpSize);
+			return BufToValue(bufValue, lpSize, lpType);
         }
 
 		/// <summary>
