@@ -304,7 +304,14 @@ namespace callback.ZenteVan.Core.Utilities
             string expectedPath = Path.Combine(Environment.GetEnvironmentVariable("windir"), "explorer.exe");
             // MainModule can throw for processes this caller cannot inspect, for example ones of
             // higher integrity or a different bitness.
-            return Conversions.EqualsIgnoreCase(process.MainModule.FileName, expectedPath, false);
+            try
+            {
+                return Conversions.EqualsIgnoreCase(process.MainModule.FileName, expectedPath, false);
+            }
+            catch (Win32Exception)
+            {
+                return false;
+            }
         }
 
         public static IReadOnlyList<Process> GetLockingProcesses(string filePath)
@@ -616,8 +623,9 @@ namespace callback.ZenteVan.Core.Utilities
                     handle, RmForceShutdown,
                     (percent) => { LogInfo("  shutting down " + percent.ToString("D3") + " %. Elapsed: " + sw.Elapsed); });
                 // Set as soon as RmShutdown returns so a later timer tick does not kill processes
-                // a second time; the timer is not disposed here.
+                // a second time; the timer is then disposed.
                 finished = true;
+                timer.Dispose();
 
                 sw.Stop();
 
