@@ -133,6 +133,7 @@ namespace callback.ZenteVan.Core.Utilities
             // The shell writes the 16-byte class id into this block; it is freed in the finally
             // block whether or not the call succeeds.
             settings.pclsid = Marshal.AllocCoTaskMem(16);
+            Marshal.Copy(new byte[16], 0, settings.pclsid, 16);
             // Preallocated 1024-character buffers give the shell room to copy the strings into;
             // each cch field passes that capacity.
             settings.pszIconFile = new string('\0', 1024);
@@ -181,6 +182,9 @@ namespace callback.ZenteVan.Core.Utilities
                 var raw = new byte[16];
                 Marshal.Copy(settings.pclsid, raw, 0, 16);
                 _clsid = new Guid(raw);
+                // An all-zero block means the folder has no class id, so Set writes none back.
+                if (_clsid == Guid.Empty)
+                    _mask &= ~FCSM.FCSM_CLSID;
             }
 
             if (settings.dwMask.HasFlag(FCSM.FCSM_ICONFILE))
@@ -306,7 +310,7 @@ namespace callback.ZenteVan.Core.Utilities
 
             var settings = new SHFOLDERCUSTOMSETTINGS();
             // Fields whose flag is absent stay at their defaults and the shell ignores them.
-            settings.dwMask = _mask;
+            settings.dwMask = _mask & (FCSM.FCSM_INFOTIP | FCSM.FCSM_CLSID | FCSM.FCSM_ICONFILE | FCSM.FCSM_LOGO);
 
             if (_mask.HasFlag(FCSM.FCSM_CLSID))
             {
