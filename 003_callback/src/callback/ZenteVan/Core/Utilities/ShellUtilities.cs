@@ -2088,6 +2088,7 @@ namespace callback.ZenteVan.Core.Utilities
             {
             }
 
+            store = o;
             if (o == null)
             {
                 Int32 hr;
@@ -2095,8 +2096,8 @@ namespace callback.ZenteVan.Core.Utilities
                 hr = MemoryPropertyStore.PSCreateMemoryPropertyStore(typeof(PropertySystem.IPropertyStore).GUID, out propertyStore).ThrowOnError(throwOnError);
                 if (hr != HRESULT.S_OK) return hr;
 
-                // store is set only when a new store is created. When the bag already exists,
-                // store stays null, and AddToBindCtx then casts that null and fails.
+                // store receives the new store here. When the bag already exists, store holds
+                // the registered object instead.
                 store = propertyStore;
                 if (throwOnError)
                 {
