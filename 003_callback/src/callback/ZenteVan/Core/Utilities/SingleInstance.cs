@@ -58,7 +58,9 @@ public sealed class SingleInstance {
                 action();
             }
             finally {
-                ReleaseMutex();
+                if (_ownsMutex) {
+                    ReleaseMutex();
+                }
             }
         }
     }
@@ -153,6 +155,8 @@ public sealed class SingleInstance {
 
     private const int HWND_BROADCAST = 0xffff;
 
+    private bool _ownsMutex;
+
     [DllImport("user32")]
     private static extern bool PostMessage(IntPtr hwnd, int msg, IntPtr wparam, IntPtr lparam);
 
@@ -165,15 +169,16 @@ public sealed class SingleInstance {
     private bool PrivateWaitForMutext(bool force) {
         // Forcing returns true without waiting, so no message is posted.
         if (force) {
+            _ownsMutex = false;
             return true;
         }
 
         try {
             // A zero timeout returns false at once if another process holds the mutex.
-            return Mutex.WaitOne(TimeSpan.Zero, true);
+            return _ownsMutex = Mutex.WaitOne(TimeSpan.Zero, true);
         }
         catch (AbandonedMutexException) {
-            return true;
+            return _ownsMutex = true;
         }
     }
 }
