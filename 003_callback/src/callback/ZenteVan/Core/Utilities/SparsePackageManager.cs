@@ -127,7 +127,7 @@ public class SparsePackageManager {
     /// </summary>
     internal static void LoadTypes() {
         if (!typesLoaded) {
-            var assembly = Assembly.LoadFrom("Microsoft.Windows.SDK.NET.dll");
+            var assembly = Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory, "Microsoft.Windows.SDK.NET.dll"));
             managementDeploymentAssembly = assembly;
             foundationAssembly = assembly;
             applicationModelAssembly = assembly;
