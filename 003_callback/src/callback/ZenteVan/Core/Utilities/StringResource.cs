@@ -31,6 +31,7 @@ namespace callback.ZenteVan.Core.Utilities
         /// </summary>
         public bool SetValue(ushort id, string str)
         {
+            _ = Data;
             if (str == null)
             {
                 if (!_strings.Remove(id))
