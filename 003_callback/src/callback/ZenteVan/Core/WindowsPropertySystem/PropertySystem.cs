@@ -111,8 +111,8 @@ namespace callback.ZenteVan.Core.WindowsPropertySystem {
                     case PropertyType.VT_FILETIME:
                         // VT_FILETIME becomes a 64-bit count of 100-nanosecond intervals since
                         // 1601 in UTC; ToFileTime converts from local time first and throws for
-                        // dates before 1601, including the MinValue default.
-                        return Conversions.ChangeType<DateTime>(value, DateTime.MinValue, CultureInfo.InvariantCulture).ToFileTime();
+                        // dates before 1601, so the default is the 1601 UTC start, giving zero.
+                        return Conversions.ChangeType<DateTime>(value, DateTime.FromFileTimeUtc(0), CultureInfo.InvariantCulture).ToFileTime();
                     case PropertyType.VT_CLSID:
                         return Conversions.ChangeType<Guid>(value, Guid.Empty, CultureInfo.InvariantCulture);
                     // Variant types not listed are passed through unchanged, so the callee must
