@@ -307,7 +307,7 @@ namespace callback.ZenteVan.Core.WindowsShell
                 var pidls = new IntPtr[1];
                 var hr = penum.Next(1, pidls, IntPtr.Zero);
                 hr.ThrowOnError(throwOnError);
-                if (hr.IsFalse)
+                if (hr.IsFalse || hr.IsError)
                     break;
                 // The raw pointer is handed to the caller, who takes over its lifetime.
                 yield return pidls[0];
@@ -340,7 +340,7 @@ namespace callback.ZenteVan.Core.WindowsShell
                     hr.ThrowOnError(throwOnError);
                     // StrRetToBSTR converts whichever STRRET variant the folder filled in into a
                     // managed string.
-                    hr = ShellN.Extensions.StrRetToBSTR(strret.Pointer, IntPtr.Zero, out var nameResult);
+                    hr = ShellN.Extensions.StrRetToBSTR(strret.Pointer, pidl, out var nameResult);
                     hr.ThrowOnError(throwOnError);
                     name = nameResult;
                 }
@@ -351,7 +351,7 @@ namespace callback.ZenteVan.Core.WindowsShell
                 {
                     hr = _folder.GetDisplayNameOf(pidl, flags, strret.Pointer);
                     hr.ThrowOnError(throwOnError);
-                    hr = ShellN.Extensions.StrRetToBSTR(strret.Pointer, IntPtr.Zero, out var nameResult);
+                    hr = ShellN.Extensions.StrRetToBSTR(strret.Pointer, pidl, out var nameResult);
                     hr.ThrowOnError(throwOnError);
                     name = nameResult;
                 }
