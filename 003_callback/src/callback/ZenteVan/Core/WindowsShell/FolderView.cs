@@ -150,9 +150,9 @@ namespace callback.ZenteVan.Core.WindowsShell;
                     return;
                 }
 
-                // The same value is passed as both mask and flags. Every flag bit is written, so
+                // The mask covers every flag bit. Every flag bit is written, so
                 // bits absent from value are cleared, not left as they were.
-                _view2.SetCurrentFolderFlags(value, value);
+                _view2.SetCurrentFolderFlags(~FOLDERFLAGS.FWF_NONE, value);
             }
         }
 
@@ -180,8 +180,8 @@ namespace callback.ZenteVan.Core.WindowsShell;
                     return;
                 }
 
-                // As with Flags, mask and value are the same, so the whole option set is replaced.
-                _options.SetFolderViewOptions(value, value);
+                // As with Flags, the mask covers every bit, so the whole option set is replaced.
+                _options.SetFolderViewOptions(~FOLDERVIEWOPTIONS.FVO_DEFAULT, value);
             }
         }
 
@@ -261,7 +261,7 @@ namespace callback.ZenteVan.Core.WindowsShell;
         /// <summary>
         /// Gets whether or not the move operation happens in the same folder.
         /// </summary>
-        public bool IsMoveInSameFolder => _view2?.IsMoveInSameFolder().IsSuccess == true;
+        public bool IsMoveInSameFolder => _view2?.IsMoveInSameFolder().IsOk == true;
 
         /// <summary>
         /// Gets or sets in which direction the grouping is done, ascending or descending.
