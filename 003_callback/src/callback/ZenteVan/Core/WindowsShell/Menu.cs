@@ -802,7 +802,7 @@ namespace callback.ZenteVan.Core.WindowsShell
                 if (hmenu == IntPtr.Zero) { if (throwOnError) throw new Win32Exception(Marshal.GetLastWin32Error()); return Marshal.GetLastWin32Error(); }
                 try
                 {
-                    var hr = cm.QueryContextMenu(hmenu, 0, 0, 32767, options.QueryContextMenuFlags).ThrowOnError(throwOnError);
+                    var hr = cm.QueryContextMenu(hmenu, 0, 1, 32767, options.QueryContextMenuFlags).ThrowOnError(throwOnError);
                     // With throwOnError false, a failed QueryContextMenu returns its HRESULT
                     // without showing the menu.
                     if (hr < 0) return hr;
@@ -810,6 +810,7 @@ namespace callback.ZenteVan.Core.WindowsShell
                     {
                         m = new Menu((IContextMenu2)cm);
                         ExtractMenu(m, m._items, hmenu, false, (IContextMenu2)cm);
+                        ShiftItemIds(m, (IContextMenu2)cm);
                     }
 
                     if (options.InvokeCommandShow != 0)
@@ -824,8 +825,8 @@ namespace callback.ZenteVan.Core.WindowsShell
                         {
                             var cmdinfo = new CMINVOKECOMMANDINFOEX();
                             cmdinfo.cbSize = Marshal.SizeOf<CMINVOKECOMMANDINFOEX>();
-                            // The chosen command id goes in the verb field as an integer.
-                            cmdinfo.lpVerb = (IntPtr)cmd;
+                            // The chosen command's offset from the first id goes in the verb field as an integer.
+                            cmdinfo.lpVerb = (IntPtr)(cmd - 1);
                             cmdinfo.hwnd = handle;
                             cmdinfo.nShow = options.InvokeCommandShow;
                             // Unicode, icon and hotkey flags are removed because this structure
@@ -850,6 +851,15 @@ namespace callback.ZenteVan.Core.WindowsShell
             }, throwOnError);
             menu = m;
             return result;
+        }
+
+        private static void ShiftItemIds(Menu menu, IContextMenu2 cm)
+        {
+            foreach (var item in menu.AllItems)
+            {
+                item.Id--;
+                if (!item.IsSeparator) item.Verb = ShellUtilities.GetCommandString(cm, item.Id);
+            }
         }
 
         public static int CreateDefaultContextMenu(IWithIdList idList, ContextMenuOptions options = null, bool throwOnError = true)
