@@ -1489,7 +1489,10 @@ namespace callback.ZenteVan.Core.WindowsShell
             return null;
           var thumbnail = Marshal.ReadIntPtr(ppvThumb);
           if (thumbnail != IntPtr.Zero)
+          {
             this._bitmap = Marshal.GetObjectForIUnknown(thumbnail) as ShellN.ISharedBitmap;
+            Marshal.Release(thumbnail);
+          }
         }
         finally
         {
@@ -1525,7 +1528,10 @@ namespace callback.ZenteVan.Core.WindowsShell
         {
           var thumbnail = Marshal.ReadIntPtr(ppvThumb);
           if (thumbnail != IntPtr.Zero)
+          {
             bitmap = Marshal.GetObjectForIUnknown(thumbnail) as ShellN.ISharedBitmap;
+            Marshal.Release(thumbnail);
+          }
         }
         // The requested size is stored, not the bitmap's actual size, so a later LoadBitmap asks
         // the cache for the same size.
@@ -1566,7 +1572,10 @@ namespace callback.ZenteVan.Core.WindowsShell
         {
           var thumbnail = Marshal.ReadIntPtr(ppvThumb);
           if (thumbnail != IntPtr.Zero)
+          {
             bitmap = Marshal.GetObjectForIUnknown(thumbnail) as ShellN.ISharedBitmap;
+            Marshal.Release(thumbnail);
+          }
         }
         // Stores the id reported by the cache so LoadBitmap can re-fetch by id without keeping the
         // item.
