@@ -354,7 +354,7 @@ namespace callback.ZenteVan {
 			// new list.
 			for (int i = 0; i < Count; i++)
 			{
-				list.Add(this[i].Clone());
+				list.Add(UnwrapHelper(this[i].Clone()));
 			}
 				
 			return new DragItemList(list, readOnly);

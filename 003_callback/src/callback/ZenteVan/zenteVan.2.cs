@@ -265,7 +265,7 @@ namespace callback.ZenteVan {
             JavaVector newList = new JavaVector();
 
             for (int i = 0; i < this.Count; i++)
-                newList.Add(this[i].Clone());
+                newList.Add(UnwrapHelper(this[i].Clone()));
 
             return new MenuItemList(newList, this.readOnly);
         }
@@ -678,7 +678,7 @@ namespace callback.ZenteVan {
             JavaVector newList = new JavaVector();
 
             for (int i = 0; i < this.Count; i++)
-                newList.Add(this[i].Clone());
+                newList.Add(UnwrapHelper(this[i].Clone()));
 
             return new OverlayIconList(newList, this.readOnly);
         }
@@ -1031,7 +1031,7 @@ namespace callback.ZenteVan {
             JavaVector newList = new JavaVector();
 
             for (int i = 0; i < this.Count; i++)
-                newList.Add(this[i].Clone());
+                newList.Add(UnwrapHelper(this[i].Clone()));
 
             return new SelectedItemList(newList, this.readOnly);
         }
