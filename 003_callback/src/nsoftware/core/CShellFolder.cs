@@ -715,10 +715,13 @@ namespace nsoftware.core
 								// Both maps are updated together so that ID-to-PIDL and PIDL-to-ID
 								// lookups stay consistent; Add throws if newId is already mapped,
 								// which surfaces as a CoreException.
-								_server._mapIdToPIDL.Remove(itemId);
-								_server._mapPIDLToId.Remove(item.IdList);
-								_server._mapIdToPIDL.Add(newId, newIdList);
-								_server._mapPIDLToId.Add(newIdList, newId);
+								lock (_server._mapsLock)
+								{
+									_server._mapIdToPIDL.Remove(itemId);
+									_server._mapPIDLToId.Remove(item.IdList);
+									_server._mapIdToPIDL.Add(newId, newIdList);
+									_server._mapPIDLToId.Add(newIdList, newId);
+								}
 							}
 							else
 							{
