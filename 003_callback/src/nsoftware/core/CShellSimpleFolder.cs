@@ -1111,6 +1111,13 @@ namespace nsoftware.core {
         }
 
         searchRes.CharactersDisallowed = charsDisallowed[0];
+
+        CShellSimpleFolder fld = item as CShellSimpleFolder;
+        if (fld != null) {
+          fld._maxNameLength = searchRes.MaxNameLength;
+          fld._charactersAllowed = searchRes.CharactersAllowed;
+          fld._charactersDisallowed = searchRes.CharactersDisallowed;
+        }
       }
     }
 
