@@ -85,7 +85,7 @@ namespace nsoftware.core {
             if (!IsWindows()) {
                return false;
             }
-            isServer = gOSVersionInfo.wProductType == 1;
+            isServer = gOSVersionInfo.wProductType != 1;
             return (gOSVersionInfo.dwMajorVersion >= 10 && ((!isServer && gOSVersionInfo.dwBuildNumber >= 16299) || 
                                (isServer && gOSVersionInfo.dwBuildNumber >= 17763)));
         }
