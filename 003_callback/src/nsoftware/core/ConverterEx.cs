@@ -170,6 +170,9 @@ namespace nsoftware.core
 
 			if (lastHeaderLineLength > maxLength) {
 				int lastSplitLen = Math.Max(result.LastIndexOf(Constant.SPACEB), result.LastIndexOf(Constant.TABB));
+				if (lastSplitLen < 0) {
+					return lastHeaderLineLength;
+				}
 
 				// Walks back over the whitespace before the split point; the split is skipped only
 				// when a CR or LF is found before any other character.
@@ -296,6 +299,7 @@ namespace nsoftware.core
 					lastSavedToken.Set(Constant.SPACEB);
 				}
 				catch (Exception) {
+					break;
 				}
 			}
 		}
@@ -469,6 +473,7 @@ namespace nsoftware.core
 				if (index == (-1)) {
 					break;
 				}
+				index2 = index3;
 				index3 = result.IndexOf("\u001B(B", index, StringComparison.InvariantCultureIgnoreCase); 
 				if (index3 == (-1)) {
 					index3 = result.IndexOf("\u001B(J", index, StringComparison.InvariantCultureIgnoreCase); 
@@ -477,6 +482,7 @@ namespace nsoftware.core
 					break;
 				}
 				index3 += 3;
+				clearResult += Converter.GetSubstring(result, index2, index);
 				try {
 					clearResult += Converter.GetString(Converter.Get8BitBytes(Converter.GetSubstring(result, index, index3)), ENCODING_ISO2022JP);
 				}
