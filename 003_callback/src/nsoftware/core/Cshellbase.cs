@@ -541,6 +541,9 @@ namespace nsoftware.core
 
     public override void Dispose(bool disposing)
     {
+      if (disposing)
+        Do_Deactivate();
+
       base.Dispose(disposing);
 
       if (disposing)
@@ -738,6 +741,7 @@ namespace nsoftware.core
 
       if (string.IsNullOrEmpty(config.NativeDllPath) && config.NativeProxy == null)
       {
+        ResetServer();
         throw new CoreException(20, "SHB0020: Cannot load native proxy DLL.");
       }
 
@@ -757,8 +761,25 @@ namespace nsoftware.core
       }
       catch (ZenteVanCoreException ex)
       {
+        ResetServer();
         throw new CoreException(ex.Code, ex.Message);
       }
+      catch
+      {
+        ResetServer();
+        throw;
+      }
+    }
+
+    private void ResetServer()
+    {
+      if (server != null)
+      {
+        server.GetOverlayInfo -= OnGetOverlayInfo;
+        server.IsMemberOf -= OnIsMemberOf;
+        server = null;
+      }
+      DisposeSyncObjects();
     }
 
     public void Do_Deactivate() {

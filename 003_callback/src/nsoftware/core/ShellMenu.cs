@@ -589,6 +589,7 @@ namespace nsoftware.core {
 			config.NativeProxy = FindProxy();
 
 			if (string.IsNullOrEmpty(config.NativeDllPath) && config.NativeProxy == null) {
+				server = null;
 				throw new CoreException(20, "SHB0020: Cannot load native proxy DLL, and the path to the DLL was not specified.");
 			}
 
@@ -598,6 +599,7 @@ namespace nsoftware.core {
 				server.Start(config);
 				LoadItemsFromRegistry();
 			} catch (callback.ZenteVan.Core.ZenteVanCoreException e) {
+				server = null;
 				throw new CoreException(e.Code, e.Message);
 			}
 		}
