@@ -668,7 +668,7 @@ namespace nsoftware.core {
 				throw new CoreException(66, string.Format("SHB0066: The menu item with the given verb '{0}' is a parent of some other item or items, and thus cannot be unregistered", Verb));
 			}
 
-			if (!string.IsNullOrEmpty(item.GetParentVerb()) || DeleteItemFromRegistry(Verb)) {
+			if (DeleteItemFromRegistry(Verb) || !string.IsNullOrEmpty(item.GetParentVerb())) {
 				_menuItems.Remove(item);
 			}
 		}
@@ -910,6 +910,8 @@ namespace nsoftware.core {
 				_pidl = pidl;
 				return;
 			}
+
+			_pidl = pidl;
 
 			// 260 characters plus a terminator; if the item has no file-system path, the file name
 			// stays empty.
