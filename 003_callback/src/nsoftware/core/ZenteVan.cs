@@ -98,7 +98,7 @@ namespace nsoftware.core {
 		/// </summary>
 		public void ReplaceMatches(ByteBuffer buffer, String replacement) {
 			this.Reset();
-			do {
+			if (success) do {
 				buffer.Append(GetHead());
 				ReplaceMatch(buffer, replacement);
 			} while (MoveNext());
