@@ -16,6 +16,7 @@ namespace nsoftware.core {
 
     private void GetNewStream(String filename) {
       bool exists = false;
+      bool first = fileCnt == 0;
       try {
         if (stream != null) {
           stream.Close();
@@ -53,7 +54,7 @@ namespace nsoftware.core {
 
       // Only the first part must exist; a later part that cannot be opened ends the set instead of
       // raising an error.
-      if (fileCnt == 0 && !exists) {
+      if (first && !exists) {
         throw new CoreException(4, "File \"" + filename + "\" does not exist.");
       }
 
@@ -62,7 +63,7 @@ namespace nsoftware.core {
       } catch (IOException) {
         // Past the first part, a failed open means the set has ended: reading then returns -1 and
         // fileCnt is stepped back so it counts only the parts actually opened.
-        if (fileCnt > 0) {
+        if (!first) {
           this.stream = null;
           this.moreFiles = false;
           this.fileCnt--;
@@ -171,7 +172,7 @@ namespace nsoftware.core {
     internal CoreStream stream;
 
     public NetcodeFileOutputStream(String filename, long filesize, bool overwrite) {
-      this.filesize = filesize;
+      this.filesize = filename.IndexOf("?", StringComparison.Ordinal) > 0 ? filesize : 0;
       this.filename = filename;
       this.overwrite = overwrite;
       GetNewStream(filename);
