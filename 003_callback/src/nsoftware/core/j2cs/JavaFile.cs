@@ -219,10 +219,8 @@ namespace nsoftware.core.j2cs {
 				if (lfile != null) {
 
 					lfile.Delete();
-						
-					file.Refresh();
 
-					return !file.Exists;
+					return !lfile.Exists;
 
 				}
 				
@@ -483,6 +481,19 @@ namespace nsoftware.core.j2cs {
 			
 			if( (file == null) && (pending != null) )
 				throw pending;
+
+			if (lfile != null) {
+
+				if (lfile.Exists)
+					return false;
+
+				System.IO.FileStream lstream = lfile.OpenFile("rw");
+
+				lstream.Close();
+
+				return true;
+
+			}
 			
 			// FileMode.CreateNew still fails if the file appears after this check. The catch then
 			// refreshes and returns false if the file now exists, and rethrows any other failure.
