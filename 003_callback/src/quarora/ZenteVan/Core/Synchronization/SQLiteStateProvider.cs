@@ -366,7 +366,7 @@ namespace quarora.ZenteVan.Core.Synchronization {
                 }
                 if (maxBackups > 0 && maxBackups != int.MaxValue) {
                     TimeSpan maxRetentionDuration = Conversions.GetValue(properties, "maxRetentionDuration", new TimeSpan(30, 0, 0, 0));
-                    string[] files = Directory.GetFiles(Path.GetDirectoryName(directory), "*.bak");
+                    string[] files = Directory.Exists(directory) ? Directory.GetFiles(directory, "*.bak") : new string[0];
                     // Pruning starts only once the count exceeds maxBackups, and even then removes
                     // only files older than the retention span (30 days by default). So the count
                     // can stay above the limit while files are recent.
