@@ -74,6 +74,10 @@ public sealed class DataFileWriter
         {
             _mutex.Release();
         }
+
+        // A request may arrive after the last check but before the release; run it now.
+        if (Volatile.Read(ref _pending) == 1)
+            await SaveAsync(cancellationToken).ConfigureAwait(false);
     }
 
     /// <summary>
@@ -141,7 +145,10 @@ public sealed class DataFileWriter
             if (File.Exists(path))
                 File.Replace(tmp, path, destinationBackupFileName: null);
             else
+            {
                 File.Move(tmp, path);
+                File.SetAttributes(path, File.GetAttributes(path) & ~(FileAttributes.Hidden | FileAttributes.Temporary));
+            }
         }
         catch
         {
