@@ -466,12 +466,23 @@ public class DriveEventHandler(IFileSystem fileSystem, ILogContextFactory logCon
         try
         {
             log.Builder.LogMessage($"{e.FileName}({e.FileContext})");
-            // Only NotFound becomes an error. Every other result from Delete leaves ResultCode at
-            // success.
-            if (_fileSystem.Delete(e.FileName, log) == FileSystemResult.NotFound)
+            // NotFound, Denied and Protected become errors. Every other result from Delete leaves
+            // ResultCode at success.
+            var result = _fileSystem.Delete(e.FileName, log);
+            if (result == FileSystemResult.NotFound)
             {
                 log.Builder.LogMessage("Not found");
                 e.ResultCode = ErrorFileNotFound;
+            }
+            else if (result == FileSystemResult.Denied)
+            {
+                log.Builder.LogError("Denied");
+                e.ResultCode = ErrorAccessDenied;
+            }
+            else if (result == FileSystemResult.Protected)
+            {
+                log.Builder.LogError("Protected");
+                e.ResultCode = ErrorOperationAborted;
             }
         }
         catch (Exception ex)
