@@ -18,6 +18,7 @@ public class DriveEventLogger
 	/// ticks; compare recorded values only against each other.
 	/// </summary>
 	readonly Stopwatch _stopwatch = new Stopwatch();
+	readonly object _eventsLock = new object();
 	public List<DriveEvent> Events { get; set; } = new List<DriveEvent>();
 	public bool Recording { get; private set; }
 
@@ -27,7 +28,10 @@ public class DriveEventLogger
 	/// </summary>
 	public void StartRecording()
 	{
-		this.Events.Clear();
+		lock (this._eventsLock)
+		{
+			this.Events.Clear();
+		}
 		this.Recording = true;
 		this._stopwatch.Restart();
 	}
@@ -52,6 +56,7 @@ public class DriveEventLogger
 		{
 			return;
 		}
+		lock (this._eventsLock)
 		switch (before)
 		{
 			case OBSARIOCreateFileEventArgs b:
@@ -352,6 +357,7 @@ public class DriveEventLogger
 		{
 			return;
 		}
+		lock (this._eventsLock)
 		switch (before)
 		{
 			case DriveEvent<OBSARIOCreateFileEventArgsParameters> b:
@@ -450,7 +456,11 @@ public class DriveEventLogger
 				new JsonStringEnumConverter()
 			}
 		};
-		var json = JsonSerializer.Serialize(this.Events, options);
+		string json;
+		lock (this._eventsLock)
+		{
+			json = JsonSerializer.Serialize(this.Events, options);
+		}
 		File.WriteAllText(path, json);
 	}
 
