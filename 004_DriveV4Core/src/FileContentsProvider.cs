@@ -367,21 +367,17 @@ public class FileContentsProvider : IFileContentsProvider
           throw new ArgumentOutOfRangeException(nameof (position), "Position is beyond the end of the file.");
         fileStream.Seek(position, SeekOrigin.Begin);
         byte[] buffer = new byte[length];
-        // A short read is retried up to 10 times 200 ms apart, continuing from where the stream
-        // stopped; if every try ends early, the buffer is returned partly filled.
+        // A short read is continued from where the stream stopped, up to 10 reads, until the
+        // buffer is full or the end of the file is reached; only the bytes read are returned.
+        int read = 0;
         for (int index = 0; index < 10; ++index)
         {
-          try
-          {
-            await fileStream.ReadExactlyAsync(buffer, 0, length, new CancellationToken());
+          int count = await fileStream.ReadAsync(buffer, read, length - read, new CancellationToken());
+          read += count;
+          if (read == length || count == 0)
             break;
-          }
-          catch (EndOfStreamException)
-          {
-            await Task.Delay(200);
-          }
         }
-        Memory<byte> memory = buffer.AsMemory<byte>();
+        Memory<byte> memory = buffer.AsMemory<byte>(0, read);
         return memory;
       }
       finally

@@ -2291,9 +2291,12 @@ public class FileSystem : BindableBase, IFileSystem, IAsyncDisposable
         {
             var remaining = Math.Min(DefaultBufferSize, bytesToReadLocal - i);
             var localBuffer = new byte[remaining];
-            _fileContentsProvider.GetFileContents(node.NodeId, position + i, remaining).CopyTo(localBuffer);
-            Marshal.Copy(localBuffer, 0, (IntPtr)(bufferPointer + bytesReadLocal), remaining);
-            bytesReadLocal += remaining;
+            var contents = _fileContentsProvider.GetFileContents(node.NodeId, position + i, remaining);
+            contents.CopyTo(localBuffer);
+            Marshal.Copy(localBuffer, 0, (IntPtr)(bufferPointer + bytesReadLocal), contents.Length);
+            bytesReadLocal += contents.Length;
+            // The cache ends before the requested range: only what it holds is read.
+            if (contents.Length < remaining) break;
         }
 
         bytesRead = bytesReadLocal;

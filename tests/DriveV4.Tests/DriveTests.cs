@@ -174,6 +174,8 @@ public class DriveTests
         Assert.True(cache.TryGetFileHash(b.NodeId, out var hash));
         Assert.Equal(b.Hash, hash);
         Assert.Equal(B, Read(handler, @"\Shared\b.txt", B.Length));
+        // A request past the end (the last block of a file) gets the file's bytes only.
+        Assert.Equal(B, Read(handler, @"\Shared\b.txt", B.Length + 512));
         handler.CloseFile(new OBSARIOCloseFileEventArgsParameters { FileName = @"\Shared\b.txt", FileContext = 7, HandleContext = 7 }.ToArgs(), Caller(7));
 
         // New contents on the server: the delta sync sees another hash and drops the cached copy.
