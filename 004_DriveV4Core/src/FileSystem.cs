@@ -914,7 +914,7 @@ public class FileSystem : BindableBase, IFileSystem, IAsyncDisposable
                     var (key, value) = node;
                     _nodes[key] = value with { NodeStatus = NodeStatus.Created, NodeSyncStatus = NodeSyncStatus.Synchronizing };
                     logContext.Builder.LogMessage($"Create timeout: SyncModify {value.FullPath}({value.NodeId})"); // ex: Create timeout: SyncModify \foo(123e4567-e89b-12d3-a456-426614174000)
-                    _nodeSynchronizer.Modify(value, RequestSource.CreateTimeout);
+                    _nodeSynchronizer.Modify(_nodes[key], RequestSource.CreateTimeout);
                 }
             })
             .AddTo(ref _disposable);
