@@ -9,12 +9,14 @@ public static class NodeExtensions
 
     private static bool HasAncestorInSet(string path, HashSet<string> all)
     {
-        // Walks each backslash from the right; idx > 0 skips a prefix of length zero, so "\a\b"
-        // tests "\a" but never the empty string.
-        for (int idx = path.LastIndexOf('\\'); idx > 0; idx = path.LastIndexOf('\\', idx - 1))
+        // Walks each backslash from the right; idx == 0 is mapped to the single backslash, so "\a\b"
+        // tests "\a" and "\" but never the empty string, and "\" is not its own ancestor.
+        for (int idx = path.LastIndexOf('\\'); idx >= 0; idx = path.LastIndexOf('\\', idx - 1))
         {
-            if (all.Contains(path[..idx]))
+            string current = idx == 0 ? @"\" : path[..idx];
+            if (current != path && all.Contains(current))
                 return true;
+            if (idx == 0) break;
         }
         return false;
     }
@@ -27,7 +29,7 @@ public static class NodeExtensions
     /// <returns>The root path, or the path itself if no root is found.</returns>
     private static string FindRoot(string path, HashSet<string> roots)
     {
-        // Unlike HasAncestorInSet, idx == 0 is tested and mapped to the single backslash, so a
+        // As in HasAncestorInSet, idx == 0 is tested and mapped to the single backslash, so a
         // root stored as "\" can own top-level paths.
         for (int idx = path.LastIndexOf('\\'); idx >= 0; idx = path.LastIndexOf('\\', idx - 1))
         {
