@@ -1111,6 +1111,7 @@ public class NodeSynchronizer : INodeSynchronizer, IAsyncDisposable
             await _syncAllNodesPublisher.PublishAsync(
                 new SyncAllNodesEvent(SyncAllNodesEventType.TotalCountFixEvent, totalCount), token);
 
+            var syncStartTime = _timeProvider.GetUtcNow().DateTime;
             var (baseNodes, _) =
                 await _syncNodeTaskStrategy.GetNodesTask(1, _apiClient, token);
 
@@ -1128,7 +1129,7 @@ public class NodeSynchronizer : INodeSynchronizer, IAsyncDisposable
 
             await Task.WhenAll(baseNodes.Select(x => GetNodesRecursiveAsync(x.NodeId, token)));
 
-            _lastSyncTime = _timeProvider.GetUtcNow().DateTime;
+            _lastSyncTime = syncStartTime;
             // フル同期が完走したら差分同期の停止を解除する
             IsDeltaSyncHalted.Value = false;
 
