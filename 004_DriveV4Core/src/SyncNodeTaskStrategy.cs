@@ -163,6 +163,13 @@ public class SyncNodeTaskStrategy : ISyncNodeTaskStrategy
                         break;
                     }
 
+                case SyncStatus.Failed:
+                case SyncStatus.SystemError:
+                    {
+                        upstreamRequest.Status = UpstreamStatus.Failed;
+                        break;
+                    }
+
             }
 
             // Status values without a case pass through with Status still ServerUpdating.
