@@ -69,6 +69,10 @@ public class UserConfigService : IUserConfigService
             this.UserConfig.DriveId = Guid.CreateVersion7();
             Save();
         }
+        else if (JsonSerializer.Deserialize<UserConfig>(json, options)?.DriveId != this.UserConfig.DriveId)
+        {
+            Save();
+        }
     }
 
     public void Save()

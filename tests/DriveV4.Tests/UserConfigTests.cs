@@ -22,5 +22,13 @@ public class UserConfigTests
         Assert.Equal(LoginType.Sso, reloaded.UserConfig.LoginType);
         Assert.True(reloaded.UserConfig.AutoProtectOfficeFiles);
         Assert.Equal(service.UserConfig.DriveId, reloaded.UserConfig.DriveId);
+
+        // A file written without DriveId gets one on the next start, and keeps it after that.
+        File.WriteAllText(Path.Combine(folder, "config.json"), "{\"LoginId\":\"bob\"}");
+        var first = new UserConfigService(folder);
+        first.Load();
+        var second = new UserConfigService(folder);
+        second.Load();
+        Assert.Equal(first.UserConfig.DriveId, second.UserConfig.DriveId);
     }
 }
