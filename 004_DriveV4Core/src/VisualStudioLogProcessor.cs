@@ -13,9 +13,10 @@ public class VisualStudioLogProcessor(ZLoggerOptions options) : IAsyncLogProcess
 {
     readonly IZLoggerFormatter _formatter = options.CreateFormatter();
     /// <summary>
-    /// Static and reused across calls and instances, so FormatToString assumes entries are not
-    /// posted concurrently.
+    /// Thread-static and reused across calls and instances on the same thread, so entries posted
+    /// concurrently each use their own buffer.
     /// </summary>
+    [ThreadStatic]
     static ArrayBufferWriter<byte>? _bufferWriter;
 
     public ValueTask DisposeAsync()
