@@ -34,7 +34,6 @@ public class DriveTests
 
     private static string Crc(byte[] bytes) => Crc32.HashToUInt32(bytes).ToString("x8");
 
-    // Job 1
     [Fact]
     public async Task FullSyncBuildsTheTreeAndRecursesWhenAListingExceedsTheLimit()
     {
@@ -67,7 +66,6 @@ public class DriveTests
         }
     }
 
-    // Job 2
     [Fact]
     public async Task DeltaSyncBringsServerChangesAndTooManyUpdatedHaltsItUntilAFullSync()
     {
@@ -100,7 +98,6 @@ public class DriveTests
         await TestApp.WaitUntilAsync(() => fs.TryGetNode(@"\Shared\Docs\d.txt", out _));
     }
 
-    // Job 3
     [Fact]
     public async Task EnumerateDirectoryListsChildrenAndGetFileInfoAnswersNotFound()
     {
@@ -158,7 +155,6 @@ public class DriveTests
         }
     }
 
-    // Job 4
     [Fact]
     public async Task ReadFileDownloadsIntoTheCacheAndAChangedHashFetchesAgain()
     {
@@ -210,7 +206,6 @@ public class DriveTests
         handler.CloseFile(new OBSARIOCloseFileEventArgsParameters { FileName = path, FileContext = (nint)context, HandleContext = (nint)context }.ToArgs(), Caller(context));
     }
 
-    // Job 5
     [Fact]
     public async Task CreatedAndWrittenFileIsUploadedWithTheSameBytesAndHash()
     {
@@ -233,7 +228,6 @@ public class DriveTests
         Assert.Equal(uploaded.Hash, local.FileHash);
     }
 
-    // Job 6
     [Fact]
     public async Task RenameOrMoveAndDeleteReachTheServer()
     {
@@ -268,7 +262,6 @@ public class DriveTests
         Assert.True(fs.TryGetNode(@"\Shared\Papers\kept.txt", out var child) && child.NodeId == kept.NodeId);
     }
 
-    // Job 7
     [Fact]
     public async Task AFailedUploadWaitsInTheQueueUntilRetryAndADeviceRestrictionSuspendsSync()
     {
