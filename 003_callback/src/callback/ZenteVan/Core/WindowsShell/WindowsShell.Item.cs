@@ -788,7 +788,7 @@ namespace callback.ZenteVan.Core.WindowsShell
 					Marshal.WriteInt32(ct, ((IntPtr)Marshal.OffsetOf<OLECMDTEXT>("cmdtextf")).ToInt32(), (int)cmdText.cmdtextf);
 					Marshal.WriteInt32(ct, ((IntPtr)Marshal.OffsetOf<OLECMDTEXT>("cwActual")).ToInt32(), cmdText.cwActual);
 					// cwBuf is set to cwActual, the buffer capacity in characters.
-					Marshal.WriteInt32(ct, ((IntPtr)Marshal.OffsetOf<OLECMDTEXT>("cwBuf")).ToInt32(), (int)cmdText.cwActual);
+					Marshal.WriteInt32(ct, ((IntPtr)Marshal.OffsetOf<OLECMDTEXT>("cwBuf")).ToInt32(), cmdText.cwActual);
 					hr = target2.QueryStatus(commandGroup, 1, cmds, ct);
 					hr.ThrowOnError(throwOnError);
 					if (hr.IsError) return null;
