@@ -55,11 +55,12 @@ public sealed class DebouncedDictionaryProcessor<TKey, TValue> : IAsyncDisposabl
         {
             _current[key] = value;
             _lastAddAtTicks = Environment.TickCount64;
-        }
 
-        // Signal that there is work; ignore if already set (no leak).
-        if (_signal.CurrentCount == 0)
-            _signal.Release();
+            // Signal that there is work; ignore if already set (no leak). Checked under the
+            // gate, so two Adds can't both release.
+            if (_signal.CurrentCount == 0)
+                _signal.Release();
+        }
     }
 
     /// <summary>

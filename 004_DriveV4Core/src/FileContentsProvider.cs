@@ -77,8 +77,8 @@ public class FileContentsProvider : IFileContentsProvider
       string directoryName = Path.GetDirectoryName(path) ?? throw new NullReferenceException("WriteFile Path is null");
       if (!Directory.Exists(directoryName))
         Directory.CreateDirectory(directoryName);
-      // Up to 10 attempts 200 ms apart; after the last failure the method returns without
-      // throwing, unlike WriteFileContents.
+      // Up to 10 attempts 200 ms apart; after the last failure the method throws, like
+      // WriteFileContents.
       for (int i = 0; i < 10; ++i)
       {
         try
@@ -92,7 +92,7 @@ public class FileContentsProvider : IFileContentsProvider
             // A retry copies from the stream's current position, so a partly consumed stream is
             // not rewound.
             await contents.CopyToAsync((Stream) fileStream);
-            break;
+            return;
           }
           finally
           {
@@ -109,6 +109,7 @@ public class FileContentsProvider : IFileContentsProvider
           }
         }
       }
+      throw new IOException("Failed to write cache file: " + path);
     }
 
     public void WriteFileContents(

@@ -19,6 +19,7 @@ public class ShellMenuService : IDisposable
     private MenuItem? _menu1 = null;
     private MenuItem? _menu2 = null;
     private MenuItem? _top = null;
+    private readonly IDisposable _mountSubscription;
 
     public ShellMenuService(Drive drive, IFileSystem fileSystem, ITokenService tokenService, ILogContextFactory logContextFactory)
     {
@@ -29,7 +30,7 @@ public class ShellMenuService : IDisposable
 
         // pushCurrentValueOnSubscribe makes the menu match the current mount state at once, not only after
         // the next change.
-        drive.ObservePropertyChanged(x => x.IsMounted, pushCurrentValueOnSubscribe: true).Subscribe(x =>
+        _mountSubscription = drive.ObservePropertyChanged(x => x.IsMounted, pushCurrentValueOnSubscribe: true).Subscribe(x =>
         {
             if (x)
                 _shellMenu.Activate();
@@ -40,6 +41,7 @@ public class ShellMenuService : IDisposable
 
     public void Dispose()
     {
+        _mountSubscription.Dispose();
         // Every failure during teardown is swallowed, so a failing step skips the ones after it.
         try
         {
@@ -171,7 +173,7 @@ public class ShellMenuService : IDisposable
         }
     }
 
-    private void ShellMenu_OnInvokeMenu(object sender, ShellMenuInvokeMenuEventArgs e)
+    private async void ShellMenu_OnInvokeMenu(object sender, ShellMenuInvokeMenuEventArgs e)
     {
         using var context = _logContextFactory.Create(nameof(ShellMenuService) + ":" + nameof(ShellMenu_OnInvokeMenu));
 
@@ -193,14 +195,12 @@ public class ShellMenuService : IDisposable
             {
                 case "Protect":
                     context.Builder.LogMessage("Protect: " + items.FileName);
-                    // The returned task is not awaited, so a failure after the call has started
-                    // never reaches the catch below.
-                    _fileSystem.ProtectNodeAsync(filename);
+                    await _fileSystem.ProtectNodeAsync(filename);
                     break;
 
                 case "Unprotect":
                     context.Builder.LogMessage("Unprotect: " + items.FileName);
-                    _fileSystem.UnprotectNodeAsync(filename);
+                    await _fileSystem.UnprotectNodeAsync(filename);
                     break;
             }
         }

@@ -18,9 +18,9 @@ public sealed class StateStoreTests : IDisposable
     /// The synchronizer's own state provider, on the test's database file. Its file system only
     /// gives the root: the project's one file system (LocalFileSystem) needs Windows volume ids.
     /// </summary>
-    private MultiPointSynchronizer NewSynchronizer()
+    private MultiPointSynchronizer NewSynchronizer(bool readOnly = false)
     {
-        var options = new MultiPointSynchronizerOptions { ContentDownloaderPath = Path.Combine(_dir, "sources") };
+        var options = new MultiPointSynchronizerOptions { ContentDownloaderPath = Path.Combine(_dir, "sources"), IsStateReadOnly = readOnly };
         options.StateProviderProperties["filepath"] = DbPath;
         return new MultiPointSynchronizer("test", options: options);
     }
@@ -56,6 +56,10 @@ public sealed class StateStoreTests : IDisposable
             file.Size = 20;
             mps.StateProvider.SaveEntry(ep, file);
         }
+
+        // A state opened read-only reads the same entries and is disposed without a stop.
+        using (var mps = NewSynchronizer(readOnly: true))
+            Assert.Equal("f1", mps.StateProvider.GetEntryByFilePath(mps.AddEndPoint("local", new RootOnlyFileSystem()), Path.Combine("Docs", "a.txt"))?.Id);
 
         using (var mps = NewSynchronizer())
         {

@@ -42,10 +42,10 @@ namespace ShellN
         HRESULT GetCurrentInfo(out FOLDERSETTINGS pfs);
 
         /// <summary>
-        /// lparam is Int64, which is the size of a pointer only in 64-bit processes.
+        /// lparam is pointer-sized, as the native LPARAM is in 32-bit and 64-bit processes.
         /// </summary>
         [PreserveSig]
-        HRESULT AddPropertySheetPages(uint dwReserved, IntPtr pfn, Int64 lparam);
+        HRESULT AddPropertySheetPages(uint dwReserved, IntPtr pfn, IntPtr lparam);
 
         [PreserveSig]
         HRESULT SaveViewState();

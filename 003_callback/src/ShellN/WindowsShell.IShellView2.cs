@@ -32,7 +32,7 @@ namespace ShellN
 
         [PreserveSig] new HRESULT GetCurrentInfo(out FOLDERSETTINGS pfs);
 
-        [PreserveSig] new HRESULT AddPropertySheetPages(uint dwReserved, IntPtr pfn, Int64 lparam);
+        [PreserveSig] new HRESULT AddPropertySheetPages(uint dwReserved, IntPtr pfn, IntPtr lparam);
 
         [PreserveSig] new HRESULT SaveViewState();
 

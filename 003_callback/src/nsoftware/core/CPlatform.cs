@@ -369,11 +369,14 @@ namespace nsoftware.core
 			
 			try {
 				// Remaining length is exact for seekable base streams; when that throws an
-				// IOException, Available() is used, and 0 when both fail.
+				// IOException, or NotSupportedException for a stream that can't seek, Available()
+				// is used, and 0 when both fail.
 				Stream s = inputStream.BaseStream;
 				return s.Length - s.Position;
 			}
 			catch (IOException e) {
+			}
+			catch (NotSupportedException e) {
 			}
 
 			try {

@@ -1209,8 +1209,8 @@ namespace callback.ZenteVan.Core
 
             // The first column sets the expected outcome. As soon as any later column gives a
             // different result, the pair is reported as LeftPrecedesRight, so the answer shows
-            // only whether the items differ, not their true order. LeftEqualsRight comes back only
-            // when every column agrees.
+            // only whether the items differ, not their true order. When every column agrees,
+            // their common result comes back.
             if (!TryCompare(other, folder.Columns[0], out value))
                 return false;
 
@@ -1228,7 +1228,6 @@ namespace callback.ZenteVan.Core
                 }
             }
 
-            value = CompareIdReturnValue.LeftEqualsRight;
             return true;
         }
 

@@ -817,8 +817,11 @@ namespace callback.ZenteVan.Core.Synchronization
 				}
 				catch (Exception ex)
 				{
-					// Exceptions are logged and the loop continues; only the stop signal ends it.
+					// Exceptions are logged and the loop waits as after a pass; only the stop
+					// signal ends it.
 					Log(TraceLevel.Warning, "Error running jobs loop: " + ex, nameof(RunJobs));
+					if (!PauseJobsLoopWhileWaitingForEventsGrouping(handles))
+						break;
 				}
 			}
 
@@ -1178,15 +1181,15 @@ namespace callback.ZenteVan.Core.Synchronization
 
 			// An identical pending Created change for the parent is reused so repeated calls do
 			// not queue duplicates.
-			StateSyncChange? change = StateProvider.EnumerateChanges().FirstOrDefault(c => c.EventEndPointIdentifier == jobChange.SourceSynchronizer.Identifier &&
+			StateSyncChange? change = StateProvider.EnumerateChanges().FirstOrDefault(c => c.EventEndPointIdentifier == source.Synchronizer.Identifier &&
 				c.EventType == SyncFileSystemEventType.Created && c.EntryId == source.Entry.Id && c.ParentEntryId == source.Entry.ParentId &&
 				Conversions.EqualsIgnoreCase(c.FilePath, parent.FullPath));
 			if (change == null)
 			{
-				change = jobChange.SourceSynchronizer.AddSyncChange(SyncFileSystemEventType.Created, source.Entry, filePath: parent.FullPath);
+				change = source.Synchronizer.AddSyncChange(SyncFileSystemEventType.Created, source.Entry, filePath: parent.FullPath);
 				if (change == null)
 				{
-					Log(TraceLevel.Warning, "Cannot create a change for path '" + parent + "' into source synchronizer '" + jobChange.SourceSynchronizer + "'.", nameof(EnsureParentCreationJob));
+					Log(TraceLevel.Warning, "Cannot create a change for path '" + parent + "' into source synchronizer '" + source.Synchronizer + "'.", nameof(EnsureParentCreationJob));
 					job = null;
 					return false;
 				}
@@ -1222,8 +1225,9 @@ namespace callback.ZenteVan.Core.Synchronization
 				if (disposing)
 				{
 					// Gives the job loop up to CompletionOnDisposeWaitTimeout ms to finish before
-					// resources are released.
-					Stop(CompletionOnDisposeWaitTimeout);
+					// resources are released. A read-only state never starts, so it is not stopped.
+					if (!IsStateReadOnly)
+						Stop(CompletionOnDisposeWaitTimeout);
 
 					ContentMover?.Dispose();
 

@@ -175,9 +175,9 @@ namespace callback.ZenteVan.Core.Utilities
 		public void Close()
 		{
 			// The handle is zeroed after it is closed, so repeated Close or Dispose calls never
-			// close it twice. The predefined hive keys in Registry are also closed through this
-			// path.
-			if (_hKey != System.IntPtr.Zero) 
+			// close it twice. The predefined hive keys in Registry are shared by the whole
+			// process, so they are never closed.
+			if (_hKey != System.IntPtr.Zero && Array.IndexOf(new[] { Registry.CurrentUser, Registry.LocalMachine, Registry.ClassesRoot, Registry.Users, Registry.PerformanceData, Registry.CurrentConfig }, this) < 0)
 			{
 				RegistryNative.RegCloseKey(_hKey);
 				_hKey = System.IntPtr.Zero;

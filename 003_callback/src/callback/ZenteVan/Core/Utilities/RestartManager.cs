@@ -507,6 +507,7 @@ namespace callback.ZenteVan.Core.Utilities
                     return;
             }
 
+            Exception actionError = null;
             try
             {
                 List<RM_UNIQUE_PROCESS> uniqueProcesses = new List<RM_UNIQUE_PROCESS>();
@@ -667,14 +668,16 @@ namespace callback.ZenteVan.Core.Utilities
                         {
                             // The action gets the session handle while the processes are stopped;
                             // it is tried up to RetryCount times with RetryTimeout ms between
-                            // attempts. If all attempts fail, no error is reported and the restart
-                            // still runs.
+                            // attempts. If all attempts fail, the restart still runs and the last
+                            // failure is the error.
                             stoppedAction.Invoke(handle);
                             break; // success.
                         }
                         catch(Exception ex)
                         {
                             retryCount--;
+                            if (retryCount == 0)
+                                actionError = ex;
                             Log(TraceLevel.Warning, " Action failed (retries: " + retryCount + "): " + ex.Message);
                             Log(TraceLevel.Warning, " Sleep RetryTimeout: " + RetryTimeout + " ms");
                             System.Threading.Thread.Sleep(RetryTimeout);
@@ -709,7 +712,9 @@ namespace callback.ZenteVan.Core.Utilities
                 RmEndSession(handle);
             }
 
-            error = null;
+            error = actionError;
+            if (error != null && throwOnError)
+                throw error;
         }
 
         private void HardKill(IEnumerable<Process> processes)

@@ -1655,10 +1655,10 @@ namespace callback.ZenteVan.Core.Utilities
                     access = FileAccess.ReadWrite;
                 }
             }
-            // The mode is always direct rather than transacted. OpenOrCreate is mapped to
+            // The mode is always direct rather than transacted. OpenOrCreate is not mapped to
             // STGM_CREATE, which in storage terms replaces an existing object.
             STGM stgm = STGM.STGM_DIRECT;
-            if (mode == FileMode.Create || mode == FileMode.CreateNew || mode == FileMode.OpenOrCreate)
+            if (mode == FileMode.Create || mode == FileMode.CreateNew)
             {
                 stgm |= STGM.STGM_CREATE;
             }

@@ -258,9 +258,8 @@ namespace callback.ZenteVan.Core.WindowsShell
                 }
                 catch
                 {
-                    // A throwing Next is retried instead of ending the loop, so an enumerator that
-                    // keeps throwing never terminates.
-                    continue;
+                    // A throwing Next ends the enumeration like a failing result.
+                    break;
                 }
 
                 var wrap = Item.FromItem(item, false);
