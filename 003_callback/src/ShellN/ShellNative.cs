@@ -372,11 +372,10 @@ namespace ShellN
         HRESULT GetControlWindow(FCW id, out nint phwnd);
 
         /// <summary>
-        /// The parameter sizes here are fixed at 64 bits whatever the process bitness, so this
-        /// layout matches only 64-bit callers.
+        /// wParam, lParam and pret are pointer-sized, as WPARAM, LPARAM and LRESULT are.
         /// </summary>
         [PreserveSig]
-        HRESULT SendControlMsg(uint id, uint uMsg, ulong wParam, long lParam, out long pret);
+        HRESULT SendControlMsg(uint id, uint uMsg, nuint wParam, nint lParam, out nint pret);
 
         [PreserveSig]
         HRESULT QueryActiveShellView(out IShellView ppshv);
@@ -434,7 +433,7 @@ namespace ShellN
 
         [PreserveSig]
         HRESULT CompareIDs(
-            long lParam,
+            nint lParam,
             nint pidl1,
             nint pidl2);
 

@@ -388,9 +388,9 @@ namespace callback.ZenteVan.Core.WindowsShell
         /// code field.
         /// </summary>
         public int CompareIds(long lParam, IntPtr pidl1, IntPtr pidl2, bool throwOnError = true)
-            => _folder.CompareIDs(lParam, pidl1, pidl2).ThrowOnError(throwOnError);
+            => _folder.CompareIDs((nint)lParam, pidl1, pidl2).ThrowOnError(throwOnError);
         public int CompareIds(long lParam, IWithIdList idList1, IWithIdList idList2, bool throwOnError = true)
-            => idList1.WithPointer(p1 => idList2.WithPointer(p2 => _folder.CompareIDs(lParam, p1, p2).ThrowOnError(throwOnError)));
+            => idList1.WithPointer(p1 => idList2.WithPointer(p2 => _folder.CompareIDs((nint)lParam, p1, p2).ThrowOnError(throwOnError)));
         #endregion
         #region SetNameOf
         public ShellItemIdList SetNameOf(IntPtr pidl, string name, SHGDNF flags = SHGDNF.SHGDN_NORMAL, bool throwOnError = true)

@@ -704,7 +704,7 @@ namespace callback.ZenteVan.Core.WindowsShell
                 return unchecked((HRESULT)(int)0x80004002);
             }
 
-            public HRESULT CompareIDs(long lParam, IntPtr pidl1, IntPtr pidl2)
+            public HRESULT CompareIDs(nint lParam, IntPtr pidl1, IntPtr pidl2)
             {
                 // Reports every pair of ids as different.
                 return unchecked((HRESULT)1);
